@@ -1,0 +1,10 @@
+namespace com.welvelor.JSON
+{
+   /// <summary>
+   /// One phone number of a location.
+   /// </summary>
+   public class LocationPhoneJSON
+    {
+        public string Phone { get; set; }
+    }
+}
