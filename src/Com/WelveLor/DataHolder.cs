@@ -57,7 +57,7 @@ namespace Com.WelveLor
         public DateTime? AuthenticationLastAccessed { get; set; }
         public string Token { get; set; }
         public DateTime? LastFix { get; set; }
-        public Location LastLocation { get; set; }
+        public Android.Locations.Location LastLocation { get; set; }
         public TravelType TravelTypeCommercialFlight { get; set; }
 
         public static DataHolder getInstance()

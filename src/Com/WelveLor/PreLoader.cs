@@ -1,5 +1,4 @@
 using Android.Content;
-using Android.Util;
 using Com.WelveLor;
 using Com.WelveLor.REST.JSON;
 using com.welvelor.JSON;

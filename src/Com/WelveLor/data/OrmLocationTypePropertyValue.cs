@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using System.IO;
-using Android.Database.Sqlite;
 
 using Com.WelveLor;
 using Newtonsoft.Json;

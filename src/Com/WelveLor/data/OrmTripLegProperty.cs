@@ -29,8 +29,7 @@ namespace com.welvelor.data
         }
 
         /// <summary>
-        /// The argument is named TripLegGUID but is matched against the TripGUID column, so results
-        /// depend on which value callers pass.
+        /// Every property row of one leg.
         /// </summary>
         public static List<TripLegProperty> GetAll(string TripLegGUID)
         {
@@ -45,7 +44,7 @@ namespace com.welvelor.data
                 {
                     try
                     {
-                        retVal = conn.Query<TripLegProperty>("SELECT * FROM TripLegProperty WHERE TripGUID = ?", TripLegGUID);
+                        retVal = conn.Query<TripLegProperty>("SELECT * FROM TripLegProperty WHERE TripLegGUID = ?", TripLegGUID);
                     }
                     catch (Exception e)
                     {
@@ -126,9 +125,8 @@ namespace com.welvelor.data
         #region save
 
         /// <summary>
-        /// Upsert keyed on the pair (TripLegGUID, Key), but Update writes by the table's primary
-        /// key, so the passed object must carry the stored row's key for the update to reach that
-        /// row.
+        /// Upsert keyed on the pair (TripLegGUID, Key); an update takes the stored row's key first,
+        /// since Update writes by the table's primary key.
         /// </summary>
         public static void Save(TripLegProperty tripLegProperty)
         {
@@ -137,7 +135,10 @@ namespace com.welvelor.data
             if (existing == null)
                 Insert(tripLegProperty);
             else
+            {
+                tripLegProperty.TripLegPropertyID = existing.TripLegPropertyID;
                 Update(tripLegProperty);
+            }
         }
 
         private static void Insert(TripLegProperty tripLeg)

@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using Com.WelveLor;
+using com.welvelor.data;
+using Xunit;
+
+namespace Voyage.Tests
+{
+    /// <summary>
+    /// The data layer as the app uses it: start-up tables and defaults, trip dates, the pending queries and
+    /// the leg properties a leg is uploaded with.
+    /// </summary>
+    public class DataLayerTests : AppTestBase
+    {
+        public DataLayerTests()
+        {
+            PreLoader.PreLoad();
+        }
+
+        [Fact]
+        public void PreLoadCreatesTablesAndDefaultsPrivacyOnlyWhenAbsent()
+        {
+            Assert.True(File.Exists(Path.Combine(DataFolder, "VMVault.db3")));
+            Assert.Empty(OrmTrip.GetAll());
+            Assert.True(Holder.Preferences.Contains("Privacy Enabled"));
+            Assert.False(Holder.Preferences.GetBoolean("Privacy Enabled", true));
+
+            Holder.Preferences.Edit().PutBoolean("Privacy Enabled", true).Commit();
+            PreLoader.PreLoad();
+            Assert.True(Holder.Preferences.GetBoolean("Privacy Enabled", false));
+        }
+
+        [Fact]
+        public void RecalculateDatesSpansLegsAndStays()
+        {
+            Trip trip = new Trip { TripName = "Rome" };
+            OrmTrip.Save(trip);
+            DateTime start = new DateTime(2027, 3, 1, 9, 0, 0);
+            OrmTripLeg.Save(new TripLeg { TripGUID = trip.TripGUID, DepartureDate = start.AddDays(1), ArrivalDate = start.AddDays(1).AddHours(2) });
+            OrmTripLeg.Save(new TripLeg { TripGUID = trip.TripGUID, DepartureDate = start.AddDays(6), ArrivalDate = start.AddDays(6).AddHours(2) });
+            OrmTripAccommodation.Save(new TripAccommodation { TripGUID = trip.TripGUID, StartDate = start, EndDate = start.AddDays(5) });
+
+            trip.RecalculateDates();
+
+            Trip stored = OrmTrip.Get(trip.TripGUID);
+            Assert.Equal(start, stored.StartDate);
+            Assert.Equal(start.AddDays(6).AddHours(2), stored.EndDate);
+        }
+
+        [Fact]
+        public void PendingQueriesPickLegsAndStaysDueNow()
+        {
+            DateTime now = DateTime.UtcNow;
+            TripLeg due = new TripLeg { DepartureDateUTC = now.AddHours(1), ArrivalDateUTC = now.AddHours(3), ConfirmedStatus = TripLeg.TRIPLEG_CONFIRMEDSTATUS_UNCONFIRMED };
+            TripLeg later = new TripLeg { DepartureDateUTC = now.AddDays(2), ArrivalDateUTC = now.AddDays(2).AddHours(2), ConfirmedStatus = TripLeg.TRIPLEG_CONFIRMEDSTATUS_UNCONFIRMED };
+            TripLeg landing = new TripLeg { DepartureDateUTC = now.AddDays(-1), ArrivalDateUTC = now.AddDays(-1), ConfirmedStatus = TripLeg.TRIPLEG_CONFIRMEDSTATUS_CONFIRMED, TripLegStatus = TripLeg.TRIPLEG_STATUS_PENDINGARRIVAL };
+            OrmTripLeg.Save(due);
+            OrmTripLeg.Save(later);
+            OrmTripLeg.Save(landing);
+            TripAccommodation arriving = new TripAccommodation { StartDateUTC = now.AddHours(2), EndDateUTC = now.AddDays(2), StartDate = now.AddHours(2), EndDate = now.AddDays(2) };
+            TripAccommodation leaving = new TripAccommodation { StartDateUTC = now.AddDays(-3), EndDateUTC = now.AddHours(-1), StartDate = now.AddDays(-3), EndDate = now.AddHours(-1), CheckedIn = 1 };
+            OrmTripAccommodation.Save(arriving);
+            OrmTripAccommodation.Save(leaving);
+
+            Assert.Equal(due.TripLegGUID, Assert.Single(OrmTripLeg.GetPendingDeparture()).TripLegGUID);
+            Assert.Equal(landing.TripLegGUID, Assert.Single(OrmTripLeg.GetPendingArrival()).TripLegGUID);
+            Assert.Equal(arriving.TripAccommodationGUID, Assert.Single(OrmTripAccommodation.GetPendingCheckIns()).TripAccommodationGUID);
+            Assert.Equal(leaving.TripAccommodationGUID, Assert.Single(OrmTripAccommodation.GetPendingCheckOuts()).TripAccommodationGUID);
+        }
+
+        [Fact]
+        public void LegPropertiesAreFoundByLegAndKeepAChangedValue()
+        {
+            string legGuid = Guid.NewGuid().ToString();
+            OrmTripLegProperty.Save(new TripLegProperty { TripLegGUID = legGuid, Key = "FlightNumber", Value = "101" });
+            OrmTripLegProperty.Save(new TripLegProperty { TripLegGUID = legGuid, Key = "AirlineCode", Value = "NB" });
+
+            OrmTripLegProperty.Save(new TripLegProperty { TripLegGUID = legGuid, Key = "FlightNumber", Value = "202" });
+
+            Assert.Equal(2, OrmTripLegProperty.GetAll(legGuid).Count);
+            Assert.Equal("202", OrmTripLegProperty.Get(legGuid, "FlightNumber").Value);
+        }
+    }
+}
