@@ -10,7 +10,6 @@ using Android.Support.V7.Widget;
 
 using com.welvelor;
 using com.welvelor.data;
-using com.welvelor.Utility;
 using Com.WelveLor;
 
 namespace Voyage

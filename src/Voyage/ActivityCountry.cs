@@ -11,7 +11,6 @@ using Android.Support.V7.Widget;
 using com.welvelor;
 using com.welvelor.data;
 using Com.WelveLor;
-using com.welvelor.Utility;
 
 namespace Voyage
 {

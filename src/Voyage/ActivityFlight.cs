@@ -11,7 +11,6 @@ using AlertDialog = Android.Support.V7.App.AlertDialog;
 using Com.Welvelor.UI;
 using com.welvelor.data;
 using com.welvelor.voyage;
-using com.welvelor.Utility;
 using Com.WelveLor;
 
 namespace Voyage

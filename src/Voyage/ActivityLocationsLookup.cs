@@ -9,18 +9,14 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Org.Json;
 using System.Web;
 using com.welvelor;
 using Android.Support.V7.Widget;
-using Android.Support.V4.Widget;
-using Android.Preferences;
 using Android.Views.InputMethods;
 using com.welvelor.data;
 using com.welvelor.voyage;
 using Android.Support.V7.App;
 using Android.Locations;
-using GeoTimeZone;
 using System.Timers;
 using System.Threading;
 

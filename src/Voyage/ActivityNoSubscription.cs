@@ -9,15 +9,11 @@ using Android.Runtime;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using Org.Json;
 using System.Web;
 using com.welvelor;
 using Android.Support.V7.Widget;
-using Android.Support.V4.Widget;
-using Android.Preferences;
 using com.welvelor.Processor;
 using com.welvelor.data;
-using com.welvelor.Services;
 using Android.Support.V7.App;
 using Reachability.Net;
 
@@ -58,13 +54,12 @@ namespace Voyage
             });
             Subscription subscription1 = OrmSubscription.Get();
             // The subscription counts as valid when ServiceImmigration is set and ValidTo is
-            // either empty or not earlier than today in UTC. In that case the screen stays as it
-            // is; otherwise the splash screen starts.
+            // either empty or not earlier than today in UTC. In that case the splash screen starts;
+            // otherwise the screen stays as it is.
             if (subscription1 != null && subscription1.ServiceImmigration && (!subscription1.ValidTo.HasValue || subscription1.ValidTo.Value >= DateTime.UtcNow.Date))
             {
-                return;
+                StartActivity(new Intent(Android.App.Application.Context, typeof(SplashActivity)));
             }
-            StartActivity(new Intent(Android.App.Application.Context, typeof(SplashActivity)));
         }
     }
 

@@ -19,11 +19,8 @@ using com.welvelor;
 using Com.WelveLor;
 using Com.Welvelor.UI;
 using com.welvelor.UI.Trip;
-using com.welvelor.voyage.table;
 
 using System;
-using Plugin.Messaging;
-using Android.Util;
 
 namespace Voyage{
     #region Activity: Settings 

@@ -1,6 +1,5 @@
 using Android.App;
 using Android.OS;
-using Android.Util;
 using Android.Widget;
 using com.welvelor;
 using Com.WelveLor;
@@ -9,28 +8,21 @@ using System.Collections.Generic;
 using Stream = System.IO.Stream;
 using StreamReader = System.IO.StreamReader;
 using File = System.IO.File;
-using Javax.Net.Ssl;
-using Org.Json;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using Environment = Android.OS.Environment;
 using Newtonsoft.Json;
 using System.Text;
 using SQLite;
 using Android.Content;
 using System.Linq;
-using Android.Graphics;
 using Android.Views;
-using Android.Media;
 using Android.Runtime;
 using Android.Support.V7.App;
-using Reachability.Reachability.Net;
 using com.welvelor.data;
 using NodaTime.TimeZones.Cldr;
 using Android.Content.PM;
 using com.welvelor.voyage;
 using Android.Support.V7.Widget;
-using Android.Support.V7.Widget.Helper;
 
 namespace Voyage
 {

@@ -124,13 +124,12 @@ namespace Voyage
                         alert.SetMessage("Are you sure you want to delete the trip?");
                         alert.SetPositiveButton("Yes", (senderAlert, args) =>
                         {
-                            // DeleteTrip handles its own errors and shows its own dialogs. Any
-                            // exception that still escapes is swallowed here so the dialog
-                            // callback cannot crash the app.
+                            // DeleteTrip handles its own errors, shows its own dialogs and
+                            // finishes the screen itself on success. Any exception that still
+                            // escapes is swallowed here so the dialog callback cannot crash the app.
                             try
                             {
                                 DeleteTrip();
-                                this.Finish();
                             }
                             catch { }
                         });

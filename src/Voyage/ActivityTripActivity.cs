@@ -277,7 +277,6 @@ namespace Voyage
                             {
                                 Finish();
                             }
-                            Finish();
                         }
                         catch
                         {

@@ -13,16 +13,12 @@ using Android.Support.V7.App;
 using Android.Support.V4.View;
 using Android.Support.V7.Widget;
 
-using Com.Welvelor.Adapter;
-using Com.Welvelor.Data;
-using Com.Welvelor.Utility;
 using Com.Welvelor.UI;
 using Com.WelveLor;
 
 using com.welvelor.UI;
 using com.welvelor;
 using com.welvelor.voyage;
-using Com.Welvelor.Interfaces;
 
 using data = com.welvelor.data;
 using AlertDialog = Android.Support.V7.App.AlertDialog;

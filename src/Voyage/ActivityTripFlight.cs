@@ -8,7 +8,6 @@ using Android;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
 using Android.Support.V7.App;
@@ -19,14 +18,11 @@ using NodaTime;
 using Xamarin.Essentials;
 using Com.Welvelor.UI;
 
-using com.service;
-using com.service.util;
 
 using com.welvelor.data;
 
 using com.welvelor.UI.Trip;
 using NodaTime.TimeZones;
-using GeoTimeZone;
 
 namespace Voyage
 {

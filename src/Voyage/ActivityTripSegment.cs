@@ -19,7 +19,6 @@ using Android.Views;
 using Newtonsoft.Json;
 
 using com.welvelor.voyage;
-using com.welvelor.voyage.table;
 
 using com.welvelor.data;
 using com.welvelor;
@@ -29,18 +28,14 @@ using Com.Welvelor.UI;
 using com.welvelor.UI.Trip;
 
 using Android.Support.V4.View;
-using Android.Graphics;
 using Com.Welvelor.Utils;
 using NodaTime;
 
 using System.Net.Http;
 using Android.Support.V4.App;
-using Android.Preferences;
 using Android.Telephony;
 
-using Plugin.Messaging;
 using System.Threading.Tasks;
-using Android.Util;
 
 
 namespace Voyage {

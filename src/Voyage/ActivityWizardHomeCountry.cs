@@ -14,7 +14,6 @@ using com.welvelor;
 using com.welvelor.data;
 using com.welvelor.voyage;
 using Xamarin.Essentials;
-using com.welvelor.Utility;
 
 namespace Voyage
 {

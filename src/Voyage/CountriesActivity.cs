@@ -180,7 +180,7 @@ namespace Voyage
             };
 
             // Get the MenuItem for later interaction            
-            var searchItem = toolbar.Menu.FindItem(Resource.Id.action_search);
+            var searchItem = toolbar.Menu.FindItem(Resource.Id.search_action_toolbar);
             var searchView = searchItem.ActionView.JavaCast<Android.Support.V7.Widget.SearchView>();
             searchView.QueryTextChange += (s, e) =>
             {

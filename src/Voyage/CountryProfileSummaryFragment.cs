@@ -1,8 +1,6 @@
 using Android.App;
 using Android.OS;
 using Android.Support.V4.App;
-using Android.Text;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 using System.Collections.Generic;

@@ -123,23 +123,14 @@ namespace Voyage
         }
 
         /// <summary>
-        /// Sends the same actions as PerformAction for trip legs; accommodations get nothing here.
+        /// Sends "Deviate" for trip legs, at departure and arrival alike; accommodations get nothing
+        /// here.
         /// </summary>
         protected async void PerformDeviate(com.welvelor.UI.Trip.SegmentPart segmentPart)
         {
-            if (segmentPart.SegmentType == "Start")
+            if (segmentPart.TripSegement is com.welvelor.data.TripLeg)
             {
-                if (segmentPart.TripSegement is com.welvelor.data.TripLeg)
-                {
-                    System.Threading.Tasks.Task.Run(() => ProcessTripLegAction(segmentPart, "Confirm", "Departure confirmation"));
-                }
-            }
-            else
-            {
-                if (segmentPart.TripSegement is com.welvelor.data.TripLeg)
-                {
-                    System.Threading.Tasks.Task.Run(() => ProcessTripLegAction(segmentPart, "Arrive", "Arrival confirmation"));
-                }
+                System.Threading.Tasks.Task.Run(() => ProcessTripLegAction(segmentPart, "Deviate", "Deviation"));
             }
         }
 

@@ -9,9 +9,6 @@ using Com.WelveLor;
 using System.Threading.Tasks;
 using com.welvelor.data;
 using com.welvelor.voyage;
-using com.welvelor.Voyage;
-using Android.Text;
-using Android.Text.Method;
 using Android.Views.InputMethods;
 using Android.Support.V4.App;
 using com.welvelor.Processor;
@@ -56,6 +53,8 @@ namespace Voyage
             {
                 editTextUsername.Text = existingUsername;
             }
+            // Read back so that a device already initialized skips the setup wizard.
+            initialized = dataHolder.Preferences.GetBoolean("Initialized", false);
 
             imm = (InputMethodManager)GetSystemService(InputMethodService);
 

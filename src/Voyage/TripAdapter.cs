@@ -4,7 +4,6 @@ using Android.Views;
 using Android.App;
 
 using com.welvelor.data;
-using com.welvelor.Utility;
 using Com.WelveLor;
 
 namespace Voyage

@@ -7,7 +7,6 @@ using Android.App;
 using com.welvelor;
 using com.welvelor.data;
 using com.welvelor.voyage;
-using com.welvelor.Utility;
 using com.welvelor.UI.Trip;
 using Com.WelveLor;
 

@@ -1,4 +1,5 @@
-// Stand-in for Xamarin.Essentials and Play services location: the device's network state and fix.
+// Stand-in for Xamarin.Essentials, Play services location, telephony and Reachability: the device's
+// network state, fix and id, and a real reachability check.
 namespace Xamarin.Essentials
 {
     public enum NetworkAccess
@@ -32,5 +33,59 @@ namespace Android.Locations
 {
     public class Location
     {
+    }
+}
+
+namespace Android.Telephony
+{
+    public class TelephonyManager : Java.Lang.Object
+    {
+        /// <summary>
+        /// The device's own id: made once and kept in the device's data folder.
+        /// </summary>
+        public string DeviceId
+        {
+            get
+            {
+                string path = System.IO.Path.Combine(Android.App.Application.DataFolder, "device_id");
+                if (!System.IO.File.Exists(path))
+                {
+                    System.IO.File.WriteAllText(path, "35" + new System.Random().NextInt64(1000000000000, 9999999999999));
+                }
+                return System.IO.File.ReadAllText(path);
+            }
+        }
+    }
+}
+
+namespace Reachability.Net.XamarinAndroid
+{
+    public class Reachability
+    {
+        public Reachability(string url)
+        {
+        }
+
+        /// <summary>
+        /// Really tries the host: it resolves and takes a connection on port 443 within two seconds.
+        /// </summary>
+        public bool IsHostReachable(string host)
+        {
+            if (Xamarin.Essentials.Connectivity.Offline || string.IsNullOrEmpty(host))
+            {
+                return false;
+            }
+            try
+            {
+                using (var client = new System.Net.Sockets.TcpClient())
+                {
+                    return client.ConnectAsync(host, 443).Wait(2000) && client.Connected;
+                }
+            }
+            catch (System.Exception)
+            {
+                return false;
+            }
+        }
     }
 }

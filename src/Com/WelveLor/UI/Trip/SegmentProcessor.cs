@@ -74,13 +74,12 @@ namespace com.welvelor.UI.Trip
                 List<TripAccommodation> pendingCheckIns = OrmTripAccommodation.GetPendingCheckIns();
                 foreach (TripAccommodation tripAccommodation in pendingCheckIns)
                 {
-                    // Only accommodations whose CheckedOut value is non-zero are added as pending
-                    // check-ins.
+                    // Only accommodations not yet checked out are added as pending check-ins.
                     int isOut = tripAccommodation.CheckedOut;
 
-                    if (isOut != 0)
+                    if (isOut == 0)
                     {
-                        segmentPart = new SegmentPart(tripAccommodation, tripAccommodation.StartDate, tripAccommodation.EndDate, tripAccommodation.LocationID, "Start");
+                        segmentPart = new SegmentPart(tripAccommodation, tripAccommodation.StartDate, tripAccommodation.StartDateUTC, tripAccommodation.LocationID, "Start");
                         currentLocationList.Add(segmentPart);
                         key = "accommodation-" + tripAccommodation.TripAccommodationGUID + "-start";
                         if (!dictionary.ContainsKey(key))

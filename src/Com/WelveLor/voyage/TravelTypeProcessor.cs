@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using Newtonsoft.Json;
+using com.welvelor.data;
+using com.welvelor.JSON;
+using Com.WelveLor;
+
+namespace com.welvelor.voyage
+{
+    /// <summary>
+    /// Downloads the travel types. All HTTP calls block on .Result.
+    /// </summary>
+    public class TravelTypeProcessor
+    {
+        /// <summary>
+        /// Synchronous despite its name. Stores every travel type, then reloads the in-memory
+        /// dictionary and the Commercial Flight type from the store, as PreLoad does. On 401 it
+        /// authenticates once and retries; any other failure throws.
+        /// </summary>
+        public static void FetchTravelTypesAsync()
+        {
+            DataHolder holder = DataHolder.getInstance();
+            string path = "/v1.0/Data/Travel/TravelTypes";
+            HttpResponseMessage response = Send(path, holder.Preferences.GetString("token", null));
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
+            {
+                // A request message cannot be sent twice, so the retry builds a new one.
+                response = Send(path, PreLoader.Authenticate());
+            }
+            if (!response.IsSuccessStatusCode)
+            {
+                throw new Exception("Cannot retrieve travel types");
+            }
+            foreach (TravelTypeJSON json in JsonConvert.DeserializeObject<List<TravelTypeJSON>>(response.Content.ReadAsStringAsync().Result))
+            {
+                TravelType travelType = new TravelType();
+                travelType.TravelTypeID = json.TravelTypeID;
+                travelType.TravelTypeName = json.TravelTypeName;
+                travelType.TravelTypeDescription = json.TravelTypeDescription;
+                OrmTravelType.Save(travelType);
+            }
+            holder.TravelTypeDictionary = OrmTravelType.GetAll();
+            holder.TravelTypeCommercialFlight = OrmTravelType.Get(TravelType.TRAVEL_TYPE_COMMERCIAL_FLIGHT);
+        }
+
+        private static HttpResponseMessage Send(string path, string token)
+        {
+            HttpClient httpClient = new HttpClient();
+            httpClient.Timeout = new TimeSpan(0, 0, 20);
+            string server = DataHolder.getInstance().Preferences.GetString("Server", null);
+            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, "https://" + server + path);
+            request.Headers.Add("Authorization", token);
+            return httpClient.SendAsync(request).Result;
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using Android.Support.V7.App;
+using com.welvelor.voyage;
+using com.welvelor.UI.Trip;
+
+namespace Voyage
+{
+    /// <summary>
+    /// The home screen: the list of pending and upcoming events, and the menu to the other areas.
+    /// </summary>
+    [Activity(Label = "Voyage", Theme = "@style/AppTheme", ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
+    public class MainActivity : AppCompatActivity
+    {
+        private ListView homeListView;
+
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            Title = "PELRAVEL Travel";
+            SetContentView(Resource.Layout.activity_main);
+            homeListView = FindViewById<ListView>(Resource.Id.homeListView);
+            ReloadHomeTable();
+
+            // The receiver stores the battery level each time the battery broadcast arrives.
+            RegisterReceiver(new MyBroadcastReceiver(this), new IntentFilter(Intent.ActionBatteryChanged));
+        }
+
+        /// <summary>
+        /// Uploads what is pending, then the trips, off the UI thread; the list is rebuilt on the
+        /// UI thread afterwards.
+        /// </summary>
+        protected override void OnResume()
+        {
+            base.OnResume();
+            Task.Run(() =>
+            {
+                TripLegProcessor.SynchronizeData();
+                TripAccommodationProcessor.SynchronizeData();
+                TripActivityProcessor.SynchronizeData();
+                TripVehicleProcessor.SynchronizeData();
+                TripProcessor.SynchronizeData();
+                RunOnUiThread(() => ReloadHomeTable());
+            });
+        }
+
+        public void ReloadHomeTable()
+        {
+            homeListView.Adapter = new HomeAdapter(this, SegmentProcessor.GetNextEvents());
+        }
+
+        public override bool OnCreateOptionsMenu(IMenu menu)
+        {
+            MenuInflater.Inflate(Resource.Menu.main_menu, menu);
+            return base.OnCreateOptionsMenu(menu);
+        }
+
+        public override bool OnOptionsItemSelected(IMenuItem item)
+        {
+            switch (item.ItemId)
+            {
+                case Resource.Id.menu_trips:
+                    StartActivity(new Intent(this, typeof(TripsActivity)));
+                    break;
+                case Resource.Id.menu_countries:
+                    StartActivity(new Intent(this, typeof(CountriesActivity)));
+                    break;
+                case Resource.Id.menu_alerts:
+                    StartActivity(new Intent(this, typeof(AlertActivity)));
+                    break;
+                case Resource.Id.menu_settings:
+                    StartActivity(new Intent(this, typeof(ActivitySettings)));
+                    break;
+            }
+            return base.OnOptionsItemSelected(item);
+        }
+    }
+}
