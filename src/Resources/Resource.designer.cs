@@ -8,6 +8,43 @@ namespace Voyage
     {
         public partial class Drawable
         {
+            public const int airport = 2131099734;
+            public const int calling = 2131099742;
+            public const int capital = 2131099743;
+            public const int climate = 2131099747;
+            public const int contact = 2131099768;
+            public const int cruising = 2131099770;
+            public const int currency = 2131099771;
+            public const int customs = 2131099772;
+            public const int default_topic = 2131099774;
+            public const int drinks = 2131099775;
+            public const int driving = 2131099776;
+            public const int economy = 2131099777;
+            public const int electricity = 2131099779;
+            public const int embassy = 2131099780;
+            public const int entry = 2131099781;
+            public const int food = 2131099784;
+            public const int geography = 2131099786;
+            public const int government = 2131099789;
+            public const int holidays = 2131099793;
+            public const int hours = 2131099796;
+            public const int insurance = 2131099818;
+            public const int language = 2131099819;
+            public const int laws = 2131099820;
+            public const int links = 2131099822;
+            public const int medical = 2131099826;
+            public const int population = 2131099850;
+            public const int religion = 2131099856;
+            public const int security = 2131099857;
+            public const int shared_ride = 2131099858;
+            public const int shopping = 2131099861;
+            public const int size = 2131099863;
+            public const int special = 2131099866;
+            public const int special_events = 2131099867;
+            public const int threat_level = 2131099870;
+            public const int tipping = 2131099872;
+            public const int transport = 2131099879;
+            public const int warning = 2131099887;
             public const int FATALICON_image = 2131099904;
             public const int WARNINGICON_image = 2131099905;
             public const int activity = 2131099906;
@@ -32,43 +69,6 @@ namespace Voyage
             public const int train = 2131099925;
             public const int train_icon = 2131099926;
             public const int transport_icon = 2131099927;
-            public const int airport = 2131100382;
-            public const int calling = 2131100390;
-            public const int capital = 2131100391;
-            public const int climate = 2131100395;
-            public const int contact = 2131100416;
-            public const int cruising = 2131100418;
-            public const int currency = 2131100419;
-            public const int customs = 2131100420;
-            public const int default_topic = 2131100422;
-            public const int drinks = 2131100423;
-            public const int driving = 2131100424;
-            public const int economy = 2131100425;
-            public const int electricity = 2131100427;
-            public const int embassy = 2131100428;
-            public const int entry = 2131100429;
-            public const int food = 2131100432;
-            public const int geography = 2131100434;
-            public const int government = 2131100437;
-            public const int holidays = 2131100441;
-            public const int hours = 2131100444;
-            public const int insurance = 2131100466;
-            public const int language = 2131100467;
-            public const int laws = 2131100468;
-            public const int links = 2131100470;
-            public const int medical = 2131100474;
-            public const int population = 2131100498;
-            public const int religion = 2131100504;
-            public const int security = 2131100505;
-            public const int shared_ride = 2131100506;
-            public const int shopping = 2131100509;
-            public const int size = 2131100511;
-            public const int special = 2131100514;
-            public const int special_events = 2131100515;
-            public const int threat_level = 2131100518;
-            public const int tipping = 2131100520;
-            public const int transport = 2131100527;
-            public const int warning = 2131100535;
         }
 
         public partial class Id
@@ -288,17 +288,6 @@ namespace Voyage
             public const int trip_menu = 2131492877;
             public const int trip_segment_menu = 2131492878;
             public const int wizard_toolbar_menu = 2131492879;
-        }
-
-        public partial class String
-        {
-            public const int app_name = 2131623936;
-        }
-
-        public partial class Style
-        {
-            public const int AppTheme = 2131689472;
-            public const int MyTheme_Splash = 2131689473;
         }
     }
 }

@@ -31,21 +31,23 @@ namespace Voyage
         }
 
         /// <summary>
-        /// Uploads what is pending, then the trips, off the UI thread; the list is rebuilt on the
-        /// UI thread afterwards.
+        /// Off the UI thread, uploads the pending legs, stays, activities and vehicles, then syncs the
+        /// trips (upload, then the changed ones fetched); the list is rebuilt afterwards on the UI
+        /// thread. The processors' own SynchronizeData would return before their work is done.
         /// </summary>
-        protected override void OnResume()
+        protected override async void OnResume()
         {
             base.OnResume();
-            Task.Run(() =>
+            await Task.Run(() =>
             {
-                TripLegProcessor.SynchronizeData();
-                TripAccommodationProcessor.SynchronizeData();
-                TripActivityProcessor.SynchronizeData();
-                TripVehicleProcessor.SynchronizeData();
-                TripProcessor.SynchronizeData();
-                RunOnUiThread(() => ReloadHomeTable());
+                TripLegProcessor.SyncUploadTripLegs();
+                TripAccommodationProcessor.SyncUploadTripAccommodations();
+                TripActivityProcessor.SyncUploadTripActivities();
+                TripVehicleProcessor.SyncUploadTripVehicles();
+                TripProcessor.SyncUploadTrips();
+                TripProcessor.FetchUpdatedTripsAsync();
             });
+            ReloadHomeTable();
         }
 
         public void ReloadHomeTable()

@@ -67,7 +67,8 @@ namespace Reachability.Net.XamarinAndroid
         }
 
         /// <summary>
-        /// Really tries the host: it resolves and takes a connection on port 443 within two seconds.
+        /// Really tries the host ("name" or "name:port"): it resolves and takes a connection, on port 443
+        /// unless another is given, within two seconds; nothing is reachable while the device is offline.
         /// </summary>
         public bool IsHostReachable(string host)
         {
@@ -79,7 +80,8 @@ namespace Reachability.Net.XamarinAndroid
             {
                 using (var client = new System.Net.Sockets.TcpClient())
                 {
-                    return client.ConnectAsync(host, 443).Wait(2000) && client.Connected;
+                    string[] parts = host.Split(':');
+                    return client.ConnectAsync(parts[0], parts.Length > 1 ? int.Parse(parts[1]) : 443).Wait(2000) && client.Connected;
                 }
             }
             catch (System.Exception)

@@ -140,7 +140,7 @@ namespace Android.StandIn
         internal static string Name(string kind, int value) => Fields(kind).FirstOrDefault(f => (int)f.GetRawConstantValue() == value)?.Name;
 
         /// <summary>
-        /// The value of a name, given bare or as a reference ("@+id/name", "@drawable/name").
+        /// The value of a name, given bare or as a reference ("@+id/name").
         /// </summary>
         internal static int Value(string kind, string name)
         {
@@ -182,16 +182,12 @@ namespace Android.StandIn
         internal static View Inflate(Context context, XElement element)
         {
             View view = NewView(context, element.Name.LocalName, element.HasElements);
-            string id = Attr(element, "id"), text = Attr(element, "text"), visibility = Attr(element, "visibility"), src = Attr(element, "src");
+            string id = Attr(element, "id"), text = Attr(element, "text"), visibility = Attr(element, "visibility");
             view.Id = id == null ? 0 : Id(id);
             view.Visibility = visibility == null ? ViewStates.Visible : Enum.Parse<ViewStates>(visibility, true);
             if (view is TextView textView && text != null)
             {
                 textView.Text = text;
-            }
-            if (view is ImageView image && src != null)
-            {
-                image.SetImageResource(Value("Drawable", src));
             }
             foreach (XElement child in element.Elements())
             {
@@ -227,6 +223,8 @@ namespace Android.StandIn
         /// The activity on screen, or null when the app is closed.
         /// </summary>
         public static Activity Top => Stack.LastOrDefault();
+
+        private static Activity Current => Top ?? throw new InvalidOperationException("the app is closed");
 
         /// <summary>
         /// Closes every screen and forgets queued work, receivers and toasts (a fresh device).
@@ -350,8 +348,8 @@ namespace Android.StandIn
         /// </summary>
         public static void Focus(string id) => Do(() =>
         {
-            View view = Find(id), old = Top.CurrentFocus;
-            Top.CurrentFocus = view;
+            View view = Find(id), old = Current.CurrentFocus;
+            Current.CurrentFocus = view;
             old?.SetFocus(false);
             view.SetFocus(true);
         });
@@ -372,28 +370,33 @@ namespace Android.StandIn
         public static void Menu(string id) => Do(() =>
         {
             int value = Res.Id(id);
-            IMenuItem item = Top.OptionsMenu?.FindItem(value);
+            IMenuItem item = Current.OptionsMenu?.FindItem(value);
             if (item != null)
             {
-                Top.OnOptionsItemSelected(item);
+                Current.OnOptionsItemSelected(item);
                 return;
             }
-            Toolbar toolbar = AllViews(Top.Content).OfType<Toolbar>().FirstOrDefault(t => t.Menu.FindItem(value) != null) ?? throw new ArgumentException("no menu item " + id);
+            Toolbar toolbar = AllViews(Current.Content).OfType<Toolbar>().FirstOrDefault(t => t.Menu.FindItem(value) != null) ?? throw new ArgumentException("no menu item " + id);
             toolbar.PerformMenuItemClick(toolbar.Menu.FindItem(value));
         });
 
         /// <summary>
         /// Types into the screen's search box; waits out a search that starts a second after typing.
         /// </summary>
-        public static void Search(string text) => Do(() => MenuItems(Top).Select(i => i.ActionView).OfType<SearchView>().First().SetQuery(text), 1500);
+        public static void Search(string text) => Do(() => (MenuItems(Current).Select(i => i.ActionView).OfType<SearchView>().FirstOrDefault() ?? throw new ArgumentException("no search box")).SetQuery(text), 1500);
 
         /// <summary>
         /// Presses a button of the open dialog: positive, negative, neutral, or the button's text.
         /// </summary>
         public static void Dialog(string button) => Do(() =>
         {
-            AlertDialog dialog = Top.Dialogs.OfType<AlertDialog>().Last(d => d.Buttons.Count > 0);
-            var pressed = dialog.Buttons.First(b => string.Equals(b.Value.Text, button, StringComparison.OrdinalIgnoreCase) || string.Equals(new[] { "neutral", "negative", "positive" }[b.Key + 3], button, StringComparison.OrdinalIgnoreCase));
+            AlertDialog dialog = Current.Dialogs.OfType<AlertDialog>().LastOrDefault(d => d.Buttons.Count > 0) ?? throw new ArgumentException("no dialog with buttons");
+            var pressed = dialog.Buttons.FirstOrDefault(b => string.Equals(b.Value.Text, button, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(new[] { "neutral", "negative", "positive" }[b.Key + 3], button, StringComparison.OrdinalIgnoreCase));
+            if (pressed.Value.Text == null)
+            {
+                throw new ArgumentException("no button " + button);
+            }
             dialog.Dismiss();
             pressed.Value.Handler?.Invoke(dialog, new DialogClickEventArgs(pressed.Key));
         });
@@ -404,7 +407,7 @@ namespace Android.StandIn
         public static void Date(string date) => Do(() =>
         {
             DateTime day = DateTime.ParseExact(date, "yyyy-MM-dd", CultureInfo.InvariantCulture);
-            DatePickerDialog picker = Top.Dialogs.OfType<DatePickerDialog>().Last();
+            DatePickerDialog picker = Current.Dialogs.OfType<DatePickerDialog>().LastOrDefault() ?? throw new ArgumentException("no date picker");
             picker.Dismiss();
             picker.Listener.OnDateSet(new DatePicker(), day.Year, day.Month - 1, day.Day);
         });
@@ -415,22 +418,22 @@ namespace Android.StandIn
         public static void Time(string time) => Do(() =>
         {
             DateTime clock = DateTime.ParseExact(time, "H:mm", CultureInfo.InvariantCulture);
-            TimePickerDialog picker = Top.Dialogs.OfType<TimePickerDialog>().Last();
+            TimePickerDialog picker = Current.Dialogs.OfType<TimePickerDialog>().LastOrDefault() ?? throw new ArgumentException("no time picker");
             picker.Dismiss();
             picker.Listener.OnTimeSet(new TimePicker(), clock.Hour, clock.Minute);
         });
 
-        public static void Page(int page) => Do(() => AllViews(Top.Content).OfType<ViewPager>().First().SetCurrentItem(page, false));
+        public static void Page(int page) => Do(() => (AllViews(Current.Content).OfType<ViewPager>().FirstOrDefault() ?? throw new ArgumentException("no pager")).SetCurrentItem(page, false));
 
         /// <summary>
         /// Closes the open dialog if it can be cancelled, otherwise presses the activity's back.
         /// </summary>
         public static void Back() => Do(() =>
         {
-            Android.App.Dialog dialog = Top.Dialogs.LastOrDefault();
+            Android.App.Dialog dialog = Current.Dialogs.LastOrDefault();
             if (dialog == null)
             {
-                Top.OnBackPressed();
+                Current.OnBackPressed();
             }
             else if (dialog.Cancelable)
             {
@@ -498,7 +501,7 @@ namespace Android.StandIn
             else
             {
                 screen.AppendLine("# " + top.GetType().Name + ": " + (top.Title ?? top.GetType().GetCustomAttribute<ActivityAttribute>()?.Label));
-                if (top.OptionsMenu != null)
+                if (((Android.Views.Menu)top.OptionsMenu)?.Items.Count > 0)
                 {
                     screen.AppendLine("menu: " + MenuText(top.OptionsMenu));
                 }
@@ -531,9 +534,9 @@ namespace Android.StandIn
             {
                 yield return name + ": " + text.Text;
             }
-            else if (view is ImageView image && image.ImageResource != 0)
+            else if (view is ImageView image && (view.Id != 0 || image.ImageResource != 0))
             {
-                yield return name + ": @" + Res.Name("Drawable", image.ImageResource);
+                yield return name + (image.ImageResource == 0 ? "" : ": @" + Res.Name("Drawable", image.ImageResource));
             }
             else if (view is Toolbar toolbar)
             {
@@ -572,8 +575,8 @@ namespace Android.StandIn
         private static View Find(string id, int row = -1)
         {
             int value = Res.Id(id);
-            View view = row < 0 ? Top.FindViewById(value)
-                : AllViews(Top.Content).OfType<AdapterView>().Select(l => l.Rows()).Where(r => row < r.Count).Select(r => r[row].FindViewById(value)).FirstOrDefault(v => v != null);
+            View view = row < 0 ? Current.FindViewById(value)
+                : AllViews(Current.Content).OfType<AdapterView>().Select(l => l.Rows()).Where(r => row < r.Count).Select(r => r[row].FindViewById(value)).FirstOrDefault(v => v != null);
             return view?.Visibility == ViewStates.Visible ? view : throw new ArgumentException("no visible view " + id + (row < 0 ? "" : " in row " + row));
         }
     }
