@@ -25,6 +25,18 @@ case "${1:-}" in
         dotnet build Voyage.sln -nologo -v q
         dotnet test Voyage.sln --no-build -nologo
         ;;
+    start)
+        setup
+        dotnet build Voyage.sln -nologo -v q >"$RUN/build.log" || { cat "$RUN/build.log"; exit 1; }
+        dotnet stubs/Server/bin/Debug/net10.0/Server.dll >"$RUN/server.log" 2>&1 &
+        server=$!
+        trap 'kill $server 2>/dev/null' EXIT
+        for _ in $(seq 100); do
+            (exec 3<>/dev/tcp/127.0.0.1/443) 2>/dev/null && break
+            sleep 0.2
+        done
+        VOYAGE_DATA="$RUN/data" dotnet stubs/Device/bin/Debug/net10.0/Device.dll "${@:2}"
+        ;;
     *)
         echo "usage: run.sh test|start" >&2
         exit 2

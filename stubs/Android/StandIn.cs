@@ -477,6 +477,9 @@ namespace Android.StandIn
                 case "network":
                     Xamarin.Essentials.Connectivity.Offline = words[1] == "off";
                     break;
+                case "battery":
+                    Broadcast(new Intent(Intent.ActionBatteryChanged).PutExtra("level", int.Parse(words[1])).PutExtra("scale", int.Parse(words[2])));
+                    break;
                 default:
                     (Commands.TryGetValue(words[0], out Action<string[]> command) ? command : throw new ArgumentException("unknown command " + words[0]))(words.Skip(1).ToArray());
                     Settle();
