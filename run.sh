@@ -35,7 +35,7 @@ case "${1:-}" in
             (exec 3<>/dev/tcp/127.0.0.1/443) 2>/dev/null && break
             sleep 0.2
         done
-        VOYAGE_DATA="$RUN/data" dotnet stubs/Device/bin/Debug/net10.0/Device.dll "${@:2}"
+        VOYAGE_DATA="${VOYAGE_DATA:-$RUN/data}" dotnet stubs/Device/bin/Debug/net10.0/Device.dll "${@:2}"
         ;;
     *)
         echo "usage: run.sh test|start" >&2

@@ -1,12 +1,14 @@
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
+using Android.Gms.Location;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Android.Support.V7.App;
 using com.welvelor.voyage;
 using com.welvelor.UI.Trip;
+using Com.WelveLor;
 
 namespace Voyage
 {
@@ -28,6 +30,15 @@ namespace Voyage
 
             // The receiver stores the battery level each time the battery broadcast arrives.
             RegisterReceiver(new MyBroadcastReceiver(this), new IntentFilter(Intent.ActionBatteryChanged));
+
+            // Location updates are asked for once per run, for a registered device with tracking on
+            // and privacy off; each fix is checked in by TrackingCallback.
+            DataHolder dataHolder = DataHolder.getInstance();
+            if (dataHolder.FusedLocationProviderClient == null && dataHolder.Preferences.GetBoolean("TrackingEnabled", false) && !dataHolder.Preferences.GetBoolean("Privacy Enabled", false))
+            {
+                dataHolder.FusedLocationProviderClient = LocationServices.GetFusedLocationProviderClient(this);
+                dataHolder.FusedLocationProviderClient.RequestLocationUpdates(LocationRequest.Create().SetInterval(300000), new TrackingCallback(), Looper.MainLooper);
+            }
         }
 
         /// <summary>

@@ -297,8 +297,10 @@ namespace Android.OS
     {
     }
 
-    public static class Looper
+    public class Looper
     {
+        public static Looper MainLooper { get; } = new Looper();
+
         public static void Prepare()
         {
         }

@@ -208,11 +208,17 @@ namespace Android.StandIn
         private static readonly List<string> Toasts = new List<string>();
         private static readonly List<string> Shown = new List<string>();
         internal static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> Receivers = new List<(BroadcastReceiver, IntentFilter)>();
+        internal static readonly List<Android.Gms.Location.LocationCallback> LocationCallbacks = new List<Android.Gms.Location.LocationCallback>();
 
         /// <summary>
         /// Further device commands (location, battery, ...) by name; they get the command's words.
+        /// `location LAT LON` hands that fix to each callback that asked for updates, on the UI thread.
         /// </summary>
-        public static Dictionary<string, Action<string[]>> Commands { get; } = new Dictionary<string, Action<string[]>>(StringComparer.OrdinalIgnoreCase);
+        public static Dictionary<string, Action<string[]>> Commands { get; } = new Dictionary<string, Action<string[]>>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["location"] = w => Do(() => LocationCallbacks.ToList().ForEach(c => c.OnLocationResult(new Android.Gms.Location.LocationResult(
+                new Android.Locations.Location { Latitude = double.Parse(w[0], CultureInfo.InvariantCulture), Longitude = double.Parse(w[1], CultureInfo.InvariantCulture) })))),
+        };
 
         /// <summary>
         /// How long, in milliseconds, nothing must happen before a command counts as done.
@@ -227,13 +233,14 @@ namespace Android.StandIn
         private static Activity Current => Top ?? throw new InvalidOperationException("the app is closed");
 
         /// <summary>
-        /// Closes every screen and forgets queued work, receivers and toasts (a fresh device).
+        /// Closes every screen and forgets queued work, receivers, location callbacks and toasts (a fresh device).
         /// </summary>
         public static void Reset()
         {
             UiLoop.Instance.Clear();
             Stack.Clear();
             Receivers.Clear();
+            LocationCallbacks.Clear();
             Toasts.Clear();
             Shown.Clear();
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json;
+using com.welvelor;
 using com.welvelor.data;
 using Com.WelveLor;
 
@@ -28,8 +29,10 @@ namespace com.welvelor.voyage
         }
 
         /// <summary>
-        /// Synchronous despite its name. Returns the flights (one per segment, UTC times) and stores
-        /// each under its FlightInfoID with TravelDate set to the date's day, so
+        /// Synchronous despite its name. Returns the flights (one per segment) and stores each under
+        /// its FlightInfoID with TravelDate set to the date's day and the service's UTC scheduled
+        /// times turned into each airport's local time, as the screens read them (the other times
+        /// stay UTC), so
         /// OrmFlightInfo.Get(date, flightNumber, airlineCode) and Get(id) find them later. On 401
         /// it authenticates once and retries; any other failure throws.
         /// </summary>
@@ -50,9 +53,23 @@ namespace com.welvelor.voyage
             foreach (FlightInfo flightInfo in flights)
             {
                 flightInfo.TravelDate = date.Date;
+                flightInfo.ScheduledDepartureDate = TimeZoneProcessor.UTCToLocalWindows(flightInfo.ScheduledDepartureDate, AirportTimeZone(flightInfo.DepartureAirport));
+                flightInfo.ScheduledArrivalDate = TimeZoneProcessor.UTCToLocalWindows(flightInfo.ScheduledArrivalDate, AirportTimeZone(flightInfo.ArrivalAirport));
                 OrmFlightInfo.Save(flightInfo);
             }
             return flights;
+        }
+
+        /// <summary>
+        /// The airport's Windows time zone, fetching the airport when it is not stored yet.
+        /// </summary>
+        private static string AirportTimeZone(string code)
+        {
+            if (OrmAirport.Get(code) == null)
+            {
+                LocationProcessor.FetchAirportAsync(code);
+            }
+            return OrmLocation.Get(OrmAirport.Get(code).LocationID).TimeZone;
         }
 
         private static HttpResponseMessage Send(string path, string token)
