@@ -8,8 +8,8 @@ using com.welvelor.voyage;
 namespace Voyage
 {
     /// <summary>
-    /// Tiles of the country guide's topic grid: one per profile entry, with the category's icon
-    /// and heading.
+    /// Tiles of the country guide's topic grid: one per profile entry after the Summary page the
+    /// grid sits on, with the category's icon and heading. Tile N is page N + 1 of the deck.
     /// </summary>
     public class CountryGuideSummaryAdapter : BaseAdapter<CountryProfileData>
     {
@@ -19,7 +19,7 @@ namespace Voyage
         public CountryGuideSummaryAdapter(Activity context, List<CountryProfileData> items)
         {
             this.context = context;
-            _items = items;
+            _items = items.GetRange(1, items.Count - 1);
         }
 
         public override long GetItemId(int position)

@@ -316,18 +316,12 @@ namespace TravelService
                 }
                 lock (s)
                 {
-                    Item trip = s.Trips.Find(t => t.Guid == guid);
-                    if (trip != null && trip.Owner != U(c).TravellerGUID)
+                    Item trip = OpenTrip(s, c, guid);
+                    if (trip == null)
                     {
                         return Results.StatusCode(403);
                     }
-                    if (trip == null)
-                    {
-                        trip = new Item { Owner = U(c).TravellerGUID, Guid = guid };
-                        trip.Json = new JsonObject { ["TripID"] = s.NextId(), ["TripGUID"] = guid };
-                        s.Trips.Add(trip);
-                    }
-                    if (Str(trip.Json["TripStatus"]) is null or "Deleted")
+                    if (Str(trip.Json["TripStatus"]) is "Deleted")
                     {
                         trip.Json["TripStatus"] = "Not Started";
                     }
@@ -378,10 +372,11 @@ namespace TravelService
                     }
                     lock (s)
                     {
-                        Item t = Trip(s, c, trip);
+                        // The app uploads a trip's parts before the trip itself.
+                        Item t = OpenTrip(s, c, trip);
                         if (t == null)
                         {
-                            return Results.NotFound();
+                            return Results.StatusCode(403);
                         }
                         Item item = s.Items[kind].Find(i => i.Guid == guid);
                         if (item == null)
@@ -457,6 +452,22 @@ namespace TravelService
                     }
                 });
             }
+        }
+
+        /// <summary>
+        /// The signed-in traveller's trip with that GUID, opened when the service has none yet; null when it is
+        /// another traveller's.
+        /// </summary>
+        private static Item OpenTrip(Store s, HttpContext c, string guid)
+        {
+            Item trip = s.Trips.Find(t => t.Guid == guid);
+            if (trip == null)
+            {
+                trip = new Item { Owner = U(c).TravellerGUID, Guid = guid };
+                trip.Json = new JsonObject { ["TripID"] = s.NextId(), ["TripGUID"] = guid, ["TripStatus"] = "Not Started" };
+                s.Trips.Add(trip);
+            }
+            return trip.Owner == U(c).TravellerGUID ? trip : null;
         }
 
         /// <summary>
