@@ -1,9 +1,9 @@
 using System;
 using System.Net;
 using System.Net.Http;
-using System.Text;
 using Newtonsoft.Json;
 using com.welvelor.data;
+using com.welvelor.voyage;
 using com.welvelor.REST;
 using Com.WelveLor;
 using Com.WelveLor.REST.JSON;
@@ -25,17 +25,7 @@ namespace com.welvelor.Processor
         {
             DataHolder holder = DataHolder.getInstance();
             string path = "/v1.0/Travellers/" + holder.Preferences.GetString("TravellerGUID", null) + "/Subscription";
-            HttpResponseMessage response = Send(HttpMethod.Get, path, null, holder.Preferences.GetString("token", null));
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
-            {
-                // A request message cannot be sent twice, so the retry builds a new one.
-                response = Send(HttpMethod.Get, path, null, PreLoader.Authenticate());
-            }
-            if (!response.IsSuccessStatusCode)
-            {
-                throw new Exception("Cannot retrieve subscription");
-            }
-            SubscriptionJSON json = JsonConvert.DeserializeObject<SubscriptionJSON>(response.Content.ReadAsStringAsync().Result);
+            SubscriptionJSON json = JsonConvert.DeserializeObject<SubscriptionJSON>(ServiceCall.Read(HttpMethod.Get, path, null, "Cannot retrieve subscription"));
             Subscription subscription = new Subscription();
             subscription.SubscriptionGUID = json.SubscriptionGUID;
             subscription.SubscriptionName = json.SubscriptionName;
@@ -72,7 +62,7 @@ namespace com.welvelor.Processor
             json.EmailAddress = emailAddress;
             try
             {
-                HttpResponseMessage response = Send(HttpMethod.Post, "/v1.0/SignUp", JsonConvert.SerializeObject(json), null);
+                HttpResponseMessage response = ServiceCall.Send(HttpMethod.Post, "/v1.0/SignUp", JsonConvert.SerializeObject(json), null);
                 if (response.IsSuccessStatusCode)
                 {
                     return "Success";
@@ -84,23 +74,6 @@ namespace com.welvelor.Processor
                 Console.WriteLine(exception.Message);
                 return "Failed";
             }
-        }
-
-        private static HttpResponseMessage Send(HttpMethod method, string path, string json, string token)
-        {
-            HttpClient httpClient = new HttpClient();
-            httpClient.Timeout = new TimeSpan(0, 0, 20);
-            string server = DataHolder.getInstance().Preferences.GetString("Server", ConfigurationSettings.API_URL);
-            HttpRequestMessage request = new HttpRequestMessage(method, "https://" + server + path);
-            if (token != null)
-            {
-                request.Headers.Add("Authorization", token);
-            }
-            if (json != null)
-            {
-                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
-            }
-            return httpClient.SendAsync(request).Result;
         }
     }
 }

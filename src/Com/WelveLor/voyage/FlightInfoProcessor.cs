@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json;
 using com.welvelor;
@@ -39,17 +38,7 @@ namespace com.welvelor.voyage
         public static List<FlightInfo> FetchFlightInfoAsync(DateTime date, string flightNumber, string airlineCode)
         {
             string path = "/v1.0/Data/Travel/Flight/Flights?Date=" + date.ToString("yyyy-MM-dd") + "&FlightNumber=" + Uri.EscapeDataString(flightNumber) + "&AirlineCode=" + airlineCode;
-            HttpResponseMessage response = Send(path, DataHolder.getInstance().Preferences.GetString("token", null));
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
-            {
-                // A request message cannot be sent twice, so the retry builds a new one.
-                response = Send(path, PreLoader.Authenticate());
-            }
-            if (!response.IsSuccessStatusCode)
-            {
-                throw new Exception("Cannot retrieve flight information");
-            }
-            List<FlightInfo> flights = JsonConvert.DeserializeObject<List<FlightInfo>>(response.Content.ReadAsStringAsync().Result);
+            List<FlightInfo> flights = JsonConvert.DeserializeObject<List<FlightInfo>>(ServiceCall.Read(HttpMethod.Get, path, null, "Cannot retrieve flight information"));
             foreach (FlightInfo flightInfo in flights)
             {
                 flightInfo.TravelDate = date.Date;
@@ -70,16 +59,6 @@ namespace com.welvelor.voyage
                 LocationProcessor.FetchAirportAsync(code);
             }
             return OrmLocation.Get(OrmAirport.Get(code).LocationID).TimeZone;
-        }
-
-        private static HttpResponseMessage Send(string path, string token)
-        {
-            HttpClient httpClient = new HttpClient();
-            httpClient.Timeout = new TimeSpan(0, 0, 20);
-            string server = DataHolder.getInstance().Preferences.GetString("Server", null);
-            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, "https://" + server + path);
-            request.Headers.Add("Authorization", token);
-            return httpClient.SendAsync(request).Result;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json;
 using com.welvelor.data.Tax.Rule.CountryRule;
@@ -23,18 +22,8 @@ namespace com.welvelor.voyage
         public static void FetchCountryStateAsync()
         {
             string path = "/v1.0/Data/Geography/States";
-            HttpResponseMessage response = Send(path, DataHolder.getInstance().Preferences.GetString("token", null));
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
-            {
-                // A request message cannot be sent twice, so the retry builds a new one.
-                response = Send(path, PreLoader.Authenticate());
-            }
-            if (!response.IsSuccessStatusCode)
-            {
-                throw new Exception("Cannot retrieve states");
-            }
             HashSet<string> cleared = new HashSet<string>();
-            foreach (CountryStateJSON json in JsonConvert.DeserializeObject<List<CountryStateJSON>>(response.Content.ReadAsStringAsync().Result))
+            foreach (CountryStateJSON json in JsonConvert.DeserializeObject<List<CountryStateJSON>>(ServiceCall.Read(HttpMethod.Get, path, null, "Cannot retrieve states")))
             {
                 if (cleared.Add(json.CountryCode))
                 {
@@ -46,16 +35,6 @@ namespace com.welvelor.voyage
                 state.StateName = json.State;
                 OrmCountryState.Save(state);
             }
-        }
-
-        private static HttpResponseMessage Send(string path, string token)
-        {
-            HttpClient httpClient = new HttpClient();
-            httpClient.Timeout = new TimeSpan(0, 0, 20);
-            string server = DataHolder.getInstance().Preferences.GetString("Server", null);
-            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, "https://" + server + path);
-            request.Headers.Add("Authorization", token);
-            return httpClient.SendAsync(request).Result;
         }
     }
 }

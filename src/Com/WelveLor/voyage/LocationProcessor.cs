@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
 using System.Net.Http;
-using System.Text;
 using Newtonsoft.Json;
 using com.welvelor.data;
 using com.welvelor.JSON;
@@ -179,36 +177,11 @@ namespace com.welvelor.voyage
         }
 
         /// <summary>
-        /// Sends one call with the stored ticket. On 401 it authenticates once and sends again;
-        /// any other failure throws. Returns the reply body.
+        /// The reply body of one call; any failure throws.
         /// </summary>
         private static string Call(HttpMethod method, string path, string json)
         {
-            HttpResponseMessage response = Send(method, path, json, DataHolder.getInstance().Preferences.GetString("token", null));
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
-            {
-                // A request message cannot be sent twice, so the retry builds a new one.
-                response = Send(method, path, json, PreLoader.Authenticate());
-            }
-            if (!response.IsSuccessStatusCode)
-            {
-                throw new Exception("Cannot retrieve location data");
-            }
-            return response.Content.ReadAsStringAsync().Result;
-        }
-
-        private static HttpResponseMessage Send(HttpMethod method, string path, string json, string token)
-        {
-            HttpClient httpClient = new HttpClient();
-            httpClient.Timeout = new TimeSpan(0, 0, 20);
-            string server = DataHolder.getInstance().Preferences.GetString("Server", null);
-            HttpRequestMessage request = new HttpRequestMessage(method, "https://" + server + path);
-            request.Headers.Add("Authorization", token);
-            if (json != null)
-            {
-                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
-            }
-            return httpClient.SendAsync(request).Result;
+            return ServiceCall.Read(method, path, json, "Cannot retrieve location data");
         }
     }
 }

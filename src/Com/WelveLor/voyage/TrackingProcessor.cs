@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -89,30 +88,11 @@ namespace com.welvelor.voyage
             };
             string path = "/v1.0/Devices/" + checkIn.DeviceID + "/CheckIns";
             string json = JsonConvert.SerializeObject(checkIn);
-            HttpResponseMessage response = Send(path, json, holder.Preferences.GetString("token", null));
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
-            {
-                // A request message cannot be sent twice, so the retry builds a new one.
-                response = Send(path, json, PreLoader.Authenticate());
-            }
-            if (!response.IsSuccessStatusCode)
-            {
-                throw new Exception("Cannot check in");
-            }
+            ServiceCall.Read(HttpMethod.Post, path, json, "Cannot check in");
             position.Status = TrackingPosition.STATUS_SENT;
             OrmTrackingPosition.Save(position);
         }
 
-        private static HttpResponseMessage Send(string path, string json, string token)
-        {
-            HttpClient httpClient = new HttpClient();
-            httpClient.Timeout = new TimeSpan(0, 0, 20);
-            string server = DataHolder.getInstance().Preferences.GetString("Server", null);
-            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, "https://" + server + path);
-            request.Headers.Add("Authorization", token);
-            request.Content = new StringContent(json, Encoding.UTF8, "application/json");
-            return httpClient.SendAsync(request).Result;
-        }
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json;
 using com.welvelor.data;
@@ -23,17 +22,7 @@ namespace com.welvelor.voyage
         {
             DataHolder holder = DataHolder.getInstance();
             string path = "/v1.0/Data/Travel/TravelTypes";
-            HttpResponseMessage response = Send(path, holder.Preferences.GetString("token", null));
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
-            {
-                // A request message cannot be sent twice, so the retry builds a new one.
-                response = Send(path, PreLoader.Authenticate());
-            }
-            if (!response.IsSuccessStatusCode)
-            {
-                throw new Exception("Cannot retrieve travel types");
-            }
-            foreach (TravelTypeJSON json in JsonConvert.DeserializeObject<List<TravelTypeJSON>>(response.Content.ReadAsStringAsync().Result))
+            foreach (TravelTypeJSON json in JsonConvert.DeserializeObject<List<TravelTypeJSON>>(ServiceCall.Read(HttpMethod.Get, path, null, "Cannot retrieve travel types")))
             {
                 TravelType travelType = new TravelType();
                 travelType.TravelTypeID = json.TravelTypeID;
@@ -43,16 +32,6 @@ namespace com.welvelor.voyage
             }
             holder.TravelTypeDictionary = OrmTravelType.GetAll();
             holder.TravelTypeCommercialFlight = OrmTravelType.Get(TravelType.TRAVEL_TYPE_COMMERCIAL_FLIGHT);
-        }
-
-        private static HttpResponseMessage Send(string path, string token)
-        {
-            HttpClient httpClient = new HttpClient();
-            httpClient.Timeout = new TimeSpan(0, 0, 20);
-            string server = DataHolder.getInstance().Preferences.GetString("Server", null);
-            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, "https://" + server + path);
-            request.Headers.Add("Authorization", token);
-            return httpClient.SendAsync(request).Result;
         }
     }
 }

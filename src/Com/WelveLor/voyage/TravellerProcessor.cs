@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json;
 using com.welvelor.data;
@@ -23,17 +22,7 @@ namespace com.welvelor.voyage
         {
             DataHolder holder = DataHolder.getInstance();
             string path = "/v1.0/Travellers/" + holder.Preferences.GetString("TravellerGUID", null) + "/Settings";
-            HttpResponseMessage response = Send(path, holder.Preferences.GetString("token", null));
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
-            {
-                // A request message cannot be sent twice, so the retry builds a new one.
-                response = Send(path, PreLoader.Authenticate());
-            }
-            if (!response.IsSuccessStatusCode)
-            {
-                throw new Exception("Cannot retrieve traveller settings");
-            }
-            List<TravellerSettingsJSON> list = JsonConvert.DeserializeObject<List<TravellerSettingsJSON>>(response.Content.ReadAsStringAsync().Result);
+            List<TravellerSettingsJSON> list = JsonConvert.DeserializeObject<List<TravellerSettingsJSON>>(ServiceCall.Read(HttpMethod.Get, path, null, "Cannot retrieve traveller settings"));
             if (list == null || list.Count == 0)
             {
                 return;
@@ -43,16 +32,6 @@ namespace com.welvelor.voyage
             settings.TravelTrackingType = list[0].TravelTrackingType;
             OrmTravellerSettings.Save(settings);
             holder.TravellerSettings = settings;
-        }
-
-        private static HttpResponseMessage Send(string path, string token)
-        {
-            HttpClient httpClient = new HttpClient();
-            httpClient.Timeout = new TimeSpan(0, 0, 20);
-            string server = DataHolder.getInstance().Preferences.GetString("Server", null);
-            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, "https://" + server + path);
-            request.Headers.Add("Authorization", token);
-            return httpClient.SendAsync(request).Result;
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using com.welvelor.data;
@@ -75,7 +74,7 @@ namespace com.welvelor.voyage
             sendJSON.DropOffDate = tripVehicle.DropOffDateUTC;
             sendJSON.PickupLocationID = tripVehicle.PickupLocationID;
             sendJSON.DropOffLocationID = tripVehicle.DropOffLocationID;
-            HttpResponseMessage response = Send(HttpMethod.Post, "/v1.1/Trips/" + tripVehicle.TripGUID + "/TripVehicles", JsonConvert.SerializeObject(sendJSON));
+            HttpResponseMessage response = ServiceCall.Send(HttpMethod.Post, "/v1.1/Trips/" + tripVehicle.TripGUID + "/TripVehicles", JsonConvert.SerializeObject(sendJSON));
             if (!response.IsSuccessStatusCode)
             {
                 throw new Exception("Cannot add trip vehicle");
@@ -88,7 +87,7 @@ namespace com.welvelor.voyage
         /// </summary>
         public static void DeleteTripVehicle(TripVehicle tripVehicle)
         {
-            HttpResponseMessage response = Send(HttpMethod.Delete, "/v1.1/Trips/" + tripVehicle.TripGUID + "/TripVehicles/" + tripVehicle.TripVehicleGUID, null);
+            HttpResponseMessage response = ServiceCall.Send(HttpMethod.Delete, "/v1.1/Trips/" + tripVehicle.TripGUID + "/TripVehicles/" + tripVehicle.TripVehicleGUID, null);
             if (!response.IsSuccessStatusCode && response.StatusCode != HttpStatusCode.NotFound)
             {
                 throw new Exception("Cannot delete trip vehicle");
@@ -104,7 +103,7 @@ namespace com.welvelor.voyage
         /// </summary>
         public static void FetchTripVehiclesAsync(Trip trip)
         {
-            HttpResponseMessage response = Send(HttpMethod.Get, "/v1.1/Trips/" + trip.TripGUID + "/TripVehicles", null);
+            HttpResponseMessage response = ServiceCall.Send(HttpMethod.Get, "/v1.1/Trips/" + trip.TripGUID + "/TripVehicles", null);
             if (!response.IsSuccessStatusCode)
             {
                 throw new Exception("Cannot retrieve trip vehicles");
@@ -161,34 +160,6 @@ namespace com.welvelor.voyage
                 throw new Exception("Cannot fetch location " + locationID);
             }
             return location;
-        }
-
-        /// <summary>
-        /// Sends one call with the stored ticket. On 401 it authenticates once and sends again.
-        /// </summary>
-        private static HttpResponseMessage Send(HttpMethod method, string path, string json)
-        {
-            HttpResponseMessage response = Send(method, path, json, DataHolder.getInstance().Preferences.GetString("token", null));
-            if (response.StatusCode == HttpStatusCode.Unauthorized)
-            {
-                // A request message cannot be sent twice, so the retry builds a new one.
-                response = Send(method, path, json, PreLoader.Authenticate());
-            }
-            return response;
-        }
-
-        private static HttpResponseMessage Send(HttpMethod method, string path, string json, string token)
-        {
-            HttpClient httpClient = new HttpClient();
-            httpClient.Timeout = new TimeSpan(0, 0, 20);
-            string server = DataHolder.getInstance().Preferences.GetString("Server", null);
-            HttpRequestMessage request = new HttpRequestMessage(method, "https://" + server + path);
-            request.Headers.Add("Authorization", token);
-            if (json != null)
-            {
-                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
-            }
-            return httpClient.SendAsync(request).Result;
         }
     }
 }
