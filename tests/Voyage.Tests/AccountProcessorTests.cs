@@ -1,28 +1,18 @@
 // The subscription, sign-up, device registration, reference data and flight lookup, through the processors
 // against the travel service stand-in.
-using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
-using com.welvelor.data;
 using com.welvelor.data.Tax.Rule.CountryRule;
 using com.welvelor.Processor;
-using com.welvelor.voyage;
-using Com.WelveLor;
 using TravelService;
-using Xunit;
 
 namespace Voyage.Tests
 {
-    public class AccountProcessorTests : AppTestBase, IClassFixture<ServerFixture>
+    public class AccountProcessorTests : ServerTestBase
     {
-        private const string Anna = "6f1c2a9e-4b7d-4c1a-9a35-2d8e51b7c001";
-        private readonly ServerFixture server;
-
-        public AccountProcessorTests(ServerFixture server)
+        public AccountProcessorTests(ServerFixture server) : base(server)
         {
-            this.server = server;
-            Holder.Preferences.Edit().PutString("Username", "anna.lind").PutString("Password", "Fjord-2024")
-                .PutString("Server", server.Server).Commit();
+            Registered(false);
             PreLoader.PreLoad();
         }
 

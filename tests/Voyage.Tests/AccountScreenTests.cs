@@ -1,25 +1,14 @@
 // Registering the device, signing up, the privacy setting and the battery level, worked through the device
 // stand-in against the travel service stand-in.
-using System;
-using Android.StandIn;
-using com.welvelor.data;
-using Com.WelveLor;
-using Microsoft.AspNetCore.Builder;
 using TravelService;
-using Xunit;
 
 namespace Voyage.Tests
 {
-    public class AccountScreenTests : AppTestBase, IClassFixture<ServerFixture>
+    public class AccountScreenTests : ServerTestBase
     {
-        private readonly ServerFixture server;
-
-        public AccountScreenTests(ServerFixture server)
+        public AccountScreenTests(ServerFixture server) : base(server)
         {
-            this.server = server;
-            Driver.Reset();
-            Holder.Preferences.Edit().PutString("Username", "anna.lind").PutString("Password", "Fjord-2024")
-                .PutString("Server", server.Server).PutBoolean("Initialized", true).Commit();
+            Registered();
             PreLoader.PreLoad();
         }
 
@@ -75,14 +64,10 @@ namespace Voyage.Tests
     /// A test cannot take /tmp/voyage-443.lock itself: this is the only class that binds 443, and the whole
     /// run (`flock /tmp/voyage-443.lock bash run.sh test`) holds the lock.
     /// </summary>
-    public sealed class Port443Fixture : IDisposable
+    public sealed class Port443Fixture : ServerFixture
     {
-        public WebApplication App { get; } = StandIn.Start("https://127.0.0.1:443");
-
-        public void Dispose()
+        public Port443Fixture() : base("https://127.0.0.1:443")
         {
-            App.StopAsync().GetAwaiter().GetResult();
-            ((IDisposable)App).Dispose();
         }
     }
 
@@ -93,7 +78,6 @@ namespace Voyage.Tests
         public RegisterScreenTests(Port443Fixture server)
         {
             this.server = server;
-            Driver.Reset();
         }
 
         [Fact]

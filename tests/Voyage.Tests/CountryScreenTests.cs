@@ -1,31 +1,15 @@
 // The countries list, the country guide and the current country's alerts, worked through the device stand-in
 // against the travel service stand-in.
-using Android.StandIn;
-using com.welvelor.data;
-using com.welvelor.voyage;
-using Com.WelveLor;
-using Xunit;
 
 namespace Voyage.Tests
 {
-    public class CountryScreenTests : AppTestBase, IClassFixture<ServerFixture>
+    public class CountryScreenTests : ServerTestBase
     {
-        public CountryScreenTests(ServerFixture server)
+        public CountryScreenTests(ServerFixture server) : base(server)
         {
-            Driver.Reset();
-            Holder.Preferences.Edit().PutString("Username", "anna.lind").PutString("Password", "Fjord-2024")
-                .PutString("Server", server.Server).Commit();
+            Registered(false);
             PreLoader.PreLoad();
             PreLoader.RefreshCountryAsync(false);
-        }
-
-        private static string SettleUntil(string text)
-        {
-            for (int i = 0; i < 50 && !Driver.Screen().Contains(text); i++)
-            {
-                Driver.Settle();
-            }
-            return Driver.Screen();
         }
 
         [Fact]

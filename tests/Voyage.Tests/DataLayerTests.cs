@@ -1,8 +1,4 @@
-using System;
 using System.IO;
-using Com.WelveLor;
-using com.welvelor.data;
-using Xunit;
 
 namespace Voyage.Tests
 {

@@ -1,7 +1,4 @@
 using System.IO;
-using Android.StandIn;
-using Com.WelveLor;
-using Xunit;
 
 namespace Voyage.Tests
 {
@@ -13,7 +10,6 @@ namespace Voyage.Tests
         [Fact]
         public void SessionAddsATripThatTheTripsListShows()
         {
-            Driver.Reset();
             PreLoader.PreLoad();
             var output = new StringWriter();
 

@@ -1,15 +1,9 @@
 // The flight lookup, the flight and segment editors, their map buttons, leg actions and the location lookup,
 // worked through the device stand-in against the travel service stand-in.
-using System;
-using Android.StandIn;
-using com.welvelor.data;
-using com.welvelor.voyage;
-using Com.WelveLor;
-using Xunit;
 
 namespace Voyage.Tests
 {
-    public class LegScreenTests : AppTestBase, IClassFixture<ServerFixture>
+    public class LegScreenTests : ServerTestBase
     {
         private static readonly DateTime Day = new DateTime(DateTime.Today.Year + 1, 7, 5);
         private readonly Trip trip = new Trip { TripName = "Paris" };
@@ -17,11 +11,9 @@ namespace Voyage.Tests
         /// <summary>
         /// A device registered as RegisterActivity leaves it, with a trip on the service.
         /// </summary>
-        public LegScreenTests(ServerFixture server)
+        public LegScreenTests(ServerFixture server) : base(server)
         {
-            Driver.Reset();
-            Holder.Preferences.Edit().PutString("Username", "anna.lind").PutString("Password", "Fjord-2024")
-                .PutString("Server", server.Server).PutBoolean("Initialized", true).Commit();
+            Registered();
             PreLoader.PreLoad();
             TravellerProcessor.FetchTravellerSettingsAsync();
             TravelTypeProcessor.FetchTravelTypesAsync();
@@ -47,15 +39,6 @@ namespace Voyage.Tests
                 ArrivalLocationID = to.LocationID, ArrivalDate = At(12, 0), ArrivalDateUTC = At(10, 0) };
             OrmTripLeg.Save(leg);
             return leg;
-        }
-
-        private static string SettleUntil(string text)
-        {
-            for (int i = 0; i < 50 && !Driver.Screen().Contains(text); i++)
-            {
-                Driver.Settle();
-            }
-            return Driver.Screen();
         }
 
         private static TripLeg Shown() => OrmTripLeg.Get(Driver.Top.Intent.GetStringExtra("TripLegGUID"));

@@ -1,45 +1,13 @@
 // The launcher, home, setup wizard and new-location screens, worked through the device stand-in against the
 // travel service stand-in.
-using System;
-using Android.StandIn;
-using com.welvelor.data;
-using com.welvelor.voyage;
-using Com.WelveLor;
 using TravelService;
-using Xunit;
 
 namespace Voyage.Tests
 {
-    public class NewScreenTests : AppTestBase, IClassFixture<ServerFixture>
+    public class NewScreenTests : ServerTestBase
     {
-        private const string Anna = "6f1c2a9e-4b7d-4c1a-9a35-2d8e51b7c001";
-        private readonly ServerFixture server;
-
-        public NewScreenTests(ServerFixture server)
+        public NewScreenTests(ServerFixture server) : base(server)
         {
-            this.server = server;
-            Driver.Reset();
-        }
-
-        /// <summary>
-        /// A device registered and initialized as RegisterActivity leaves it.
-        /// </summary>
-        private void Registered()
-        {
-            Holder.Preferences.Edit().PutString("Username", "anna.lind").PutString("Password", "Fjord-2024")
-                .PutString("Server", server.Server).PutBoolean("Initialized", true).Commit();
-        }
-
-        /// <summary>
-        /// Runs the queued work until the screen shows the text (work on pool threads ends at its own pace).
-        /// </summary>
-        private static string SettleUntil(string text)
-        {
-            for (int i = 0; i < 50 && !Driver.Screen().Contains(text); i++)
-            {
-                Driver.Settle();
-            }
-            return Driver.Screen();
         }
 
         [Fact]

@@ -1,8 +1,3 @@
-using Android.StandIn;
-using Com.WelveLor;
-using com.welvelor.data;
-using Xunit;
-
 namespace Voyage.Tests
 {
     /// <summary>
@@ -12,7 +7,6 @@ namespace Voyage.Tests
     {
         public ScreenTests()
         {
-            Driver.Reset();
             PreLoader.PreLoad();
         }
 

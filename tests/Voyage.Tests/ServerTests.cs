@@ -1,9 +1,6 @@
 // Tests against the stand-in for the travel service prod-api.example, through the first commit's code.
 using System.Linq;
 using System.Text.RegularExpressions;
-using Com.WelveLor;
-using com.welvelor.data;
-using Xunit;
 
 namespace Voyage.Tests
 {
@@ -11,14 +8,11 @@ namespace Voyage.Tests
     /// Sign-in, the traveller lookup, the airline and country downloads and the retry after a stale ticket,
     /// each as PreLoader does it against the travel service stand-in.
     /// </summary>
-    public class ServerTests : AppTestBase, IClassFixture<ServerFixture>
+    public class ServerTests : ServerTestBase
     {
-        private const string Anna = "6f1c2a9e-4b7d-4c1a-9a35-2d8e51b7c001";
-
-        public ServerTests(ServerFixture server)
+        public ServerTests(ServerFixture server) : base(server)
         {
-            Holder.Preferences.Edit().PutString("Username", "anna.lind").PutString("Password", "Fjord-2024")
-                .PutString("Server", server.Server).Commit();
+            Registered(false);
         }
 
         [Fact]

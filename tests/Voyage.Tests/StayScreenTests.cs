@@ -1,23 +1,15 @@
 // Hotel stays, car rentals and activities added, edited and deleted on their screens of a trip, worked
 // through the device stand-in against the travel service stand-in.
-using System;
-using Android.StandIn;
-using com.welvelor.data;
-using com.welvelor.voyage;
-using Com.WelveLor;
-using Xunit;
 
 namespace Voyage.Tests
 {
-    public class StayScreenTests : AppTestBase, IClassFixture<ServerFixture>
+    public class StayScreenTests : ServerTestBase
     {
         private readonly Trip trip = new Trip { TripName = "Paris" };
 
-        public StayScreenTests(ServerFixture server)
+        public StayScreenTests(ServerFixture server) : base(server)
         {
-            Driver.Reset();
-            Holder.Preferences.Edit().PutString("Username", "anna.lind").PutString("Password", "Fjord-2024")
-                .PutString("Server", server.Server).Commit();
+            Registered(false);
             PreLoader.PreLoad();
             OrmTrip.Save(trip);
             TripProcessor.SyncUploadTrips();
@@ -43,15 +35,6 @@ namespace Voyage.Tests
             Driver.Tap(field);
             Driver.Date(date);
             Driver.Time(time);
-        }
-
-        private static string SettleUntil(string text)
-        {
-            for (int i = 0; i < 50 && !Driver.Screen().Contains(text); i++)
-            {
-                Driver.Settle();
-            }
-            return Driver.Screen();
         }
 
         [Fact]

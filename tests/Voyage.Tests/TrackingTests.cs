@@ -1,25 +1,17 @@
 // Location check-in: fixes given to Home by the device's `location` command, against the travel service stand-in.
 using System.Linq;
-using Android.StandIn;
-using com.welvelor.data;
-using com.welvelor.voyage;
-using Com.WelveLor;
 using TravelService;
-using Xunit;
 
 namespace Voyage.Tests
 {
-    public class TrackingTests : AppTestBase, IClassFixture<ServerFixture>
+    public class TrackingTests : ServerTestBase
     {
         private const string Device = "351234567890123";
-        private readonly ServerFixture server;
 
-        public TrackingTests(ServerFixture server)
+        public TrackingTests(ServerFixture server) : base(server)
         {
-            this.server = server;
-            Driver.Reset();
-            Holder.Preferences.Edit().PutString("Username", "anna.lind").PutString("Password", "Fjord-2024").PutString("Server", server.Server)
-                .PutBoolean("Initialized", true).PutString("DeviceID", Device).PutBoolean("TrackingEnabled", true).Commit();
+            Registered();
+            Holder.Preferences.Edit().PutString("DeviceID", Device).PutBoolean("TrackingEnabled", true).Commit();
             PreLoader.PreLoad();
             PreLoader.RefreshCountryAsync(false);
             AlertProcessor.FetchActiveAlertsAsync();

@@ -1,22 +1,16 @@
 // Trips, their legs, stays, activities and rentals, the home list and the country guide, through the
 // processors against the travel service stand-in.
-using System;
 using System.Collections.Generic;
 using com.welvelor;
-using com.welvelor.data;
 using com.welvelor.UI.Trip;
-using com.welvelor.voyage;
-using Com.WelveLor;
-using Xunit;
 
 namespace Voyage.Tests
 {
-    public class TripProcessorTests : AppTestBase, IClassFixture<ServerFixture>
+    public class TripProcessorTests : ServerTestBase
     {
-        public TripProcessorTests(ServerFixture server)
+        public TripProcessorTests(ServerFixture server) : base(server)
         {
-            Holder.Preferences.Edit().PutString("Username", "anna.lind").PutString("Password", "Fjord-2024")
-                .PutString("Server", server.Server).Commit();
+            Registered(false);
             PreLoader.PreLoad();
         }
 

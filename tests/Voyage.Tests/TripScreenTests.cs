@@ -1,21 +1,13 @@
 // Home's sync, a trip's itinerary, deleting a trip and the new-segment chooser, worked through the device
 // stand-in against the travel service stand-in.
-using System;
-using Android.StandIn;
-using com.welvelor.data;
-using com.welvelor.voyage;
-using Com.WelveLor;
-using Xunit;
 
 namespace Voyage.Tests
 {
-    public class TripScreenTests : AppTestBase, IClassFixture<ServerFixture>
+    public class TripScreenTests : ServerTestBase
     {
-        public TripScreenTests(ServerFixture server)
+        public TripScreenTests(ServerFixture server) : base(server)
         {
-            Driver.Reset();
-            Holder.Preferences.Edit().PutString("Username", "anna.lind").PutString("Password", "Fjord-2024")
-                .PutString("Server", server.Server).PutBoolean("Initialized", true).Commit();
+            Registered();
             PreLoader.PreLoad();
             TravelTypeProcessor.FetchTravelTypesAsync();
         }
