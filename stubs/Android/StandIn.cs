@@ -388,9 +388,17 @@ namespace Android.StandIn
         });
 
         /// <summary>
-        /// Types into the screen's search box; waits out a search that starts a second after typing.
+        /// Types into the screen's search box; waits out a search that starts a second after typing, and
+        /// the progress dialog it shows while it loads (twenty seconds at most).
         /// </summary>
-        public static void Search(string text) => Do(() => (MenuItems(Current).Select(i => i.ActionView).OfType<SearchView>().FirstOrDefault() ?? throw new ArgumentException("no search box")).SetQuery(text), 1500);
+        public static void Search(string text)
+        {
+            Do(() => (MenuItems(Current).Select(i => i.ActionView).OfType<SearchView>().FirstOrDefault() ?? throw new ArgumentException("no search box")).SetQuery(text), 1500);
+            for (int i = 0; i < 100 && Top != null && Top.Dialogs.OfType<ProgressDialog>().Any(); i++)
+            {
+                Settle();
+            }
+        }
 
         /// <summary>
         /// Presses a button of the open dialog: positive, negative, neutral, or the button's text.
