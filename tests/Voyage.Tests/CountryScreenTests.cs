@@ -32,7 +32,7 @@ namespace Voyage.Tests
             Driver.Search("japan");
             Driver.Item("countriesListView", 0);
 
-            Assert.Contains("dialog: No Internet", SettleUntil("dialog:"));
+            Assert.Contains("dialog: No Internet", SettleUntil("dialog: No Internet"));
             Assert.IsType<CountriesActivity>(Driver.Top);
             Assert.Null(OrmCountryProfile.Get("JPN"));
         }
