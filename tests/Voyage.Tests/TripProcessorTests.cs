@@ -108,6 +108,71 @@ namespace Voyage.Tests
         }
 
         [Fact]
+        public void FetchKeepsPartsNotYetUploadedAndWidensTheTripInLocalTime()
+        {
+            // Paris is on UTC+2 in July.
+            DateTime utc = new DateTime(2027, 7, 10, 12, 0, 0);
+            int hotel = Find("Rive Gauche", "Hotel");
+            Trip trip = new Trip { TripName = "Paris" };
+            OrmTrip.Save(trip);
+            OrmTripActivity.Save(new TripActivity { TripGUID = trip.TripGUID, LocationID = hotel, StartDateUTC = utc, EndDateUTC = utc.AddHours(2) });
+            UploadPending();
+            TripActivity lunch = new TripActivity { TripGUID = trip.TripGUID, LocationID = hotel, StartDateUTC = utc.AddDays(1), EndDateUTC = utc.AddDays(1) };
+            TripAccommodation stay = new TripAccommodation { TripGUID = trip.TripGUID, LocationID = hotel, StartDateUTC = utc, EndDateUTC = utc.AddDays(2) };
+            OrmTripActivity.Save(lunch);
+            OrmTripAccommodation.Save(stay);
+
+            TripActivityProcessor.FetchTripActivityAsync(trip);
+            TripAccommodationProcessor.FetchTripAccommodationsAsync(trip);
+
+            Assert.NotNull(OrmTripActivity.Get(lunch.TripActivityGUID));
+            Assert.NotNull(OrmTripAccommodation.Get(stay.TripAccommodationGUID));
+            Assert.Equal(utc.AddHours(2), OrmTrip.Get(trip.TripGUID).StartDate);
+        }
+
+        [Fact]
+        public void AStaleTicketIsRenewedForCheckInAndDeletes()
+        {
+            const string stale = "0123456789abcdef0123456789abcdef";
+            int hotel = Find("Rive Gauche", "Hotel");
+            Trip trip = new Trip { TripName = "Paris" };
+            TripAccommodation stay = new TripAccommodation { TripGUID = trip.TripGUID, LocationID = hotel, StartDateUTC = DateTime.UtcNow, EndDateUTC = DateTime.UtcNow.AddDays(2) };
+            TripActivity dinner = new TripActivity { TripGUID = trip.TripGUID, LocationID = hotel, StartDateUTC = DateTime.UtcNow, EndDateUTC = DateTime.UtcNow.AddHours(2) };
+            OrmTrip.Save(trip);
+            OrmTripAccommodation.Save(stay);
+            OrmTripActivity.Save(dinner);
+            UploadPending();
+
+            Holder.Preferences.Edit().PutString("token", stale).Commit();
+            TripAccommodationProcessor.ProcessAction(stay, "CheckIn");
+            Holder.Preferences.Edit().PutString("token", stale).Commit();
+            TripActivityProcessor.DeleteTripActivity(dinner);
+            Holder.Preferences.Edit().PutString("token", stale).Commit();
+            TripAccommodationProcessor.DeleteTripAccommodation(stay);
+
+            Assert.Equal(1, stay.CheckedIn);
+            Assert.Null(OrmTripActivity.Get(dinner.TripActivityGUID));
+            Assert.Null(OrmTripAccommodation.Get(stay.TripAccommodationGUID));
+        }
+
+        [Fact]
+        public void AnActionTheServiceRefusesIsNotRecorded()
+        {
+            Trip trip = new Trip { TripName = "Paris" };
+            TripLeg leg = new TripLeg { TripGUID = trip.TripGUID, TravelTypeID = 1, DepartureLocationID = Find("Heathrow", "Airport"), ArrivalLocationID = Find("Charles de Gaulle", "Airport"),
+                DepartureDateUTC = DateTime.UtcNow, ArrivalDateUTC = DateTime.UtcNow.AddHours(1) };
+            TripAccommodation stay = new TripAccommodation { TripGUID = trip.TripGUID, LocationID = Find("Rive Gauche", "Hotel"), StartDateUTC = DateTime.UtcNow, EndDateUTC = DateTime.UtcNow.AddDays(2) };
+            OrmTrip.Save(trip);
+            OrmTripLeg.Save(leg);
+            OrmTripAccommodation.Save(stay);
+            UploadPending();
+
+            // The service takes Confirm, Arrive and Deviate for legs and CheckIn and CheckOut for stays.
+            Assert.ThrowsAny<Exception>(() => TripLegProcessor.ProcessAction(leg, "CheckIn"));
+            Assert.ThrowsAny<Exception>(() => TripAccommodationProcessor.ProcessAction(stay, "Confirm"));
+        }
+
+        [Fact]
         public void CountryGuideStoresTheProfileAndTheCountrysAlerts()
         {
             Country france = new Country { ISOCode2 = "FR", ISOCode3 = "FRA", Name = "France" };
@@ -117,6 +182,18 @@ namespace Voyage.Tests
 
             Assert.Equal("Paris.", OrmCountryProfileData.GetAll(OrmCountryProfile.Get("FRA"))["Capital"].Value);
             Assert.Contains(OrmAlert.GetByCountry(france), a => a.AlertID == 9001);
+        }
+
+        [Fact]
+        public void RecentCountryAlertsAreFetchedSinceTheLastSync()
+        {
+            Country france = new Country { ISOCode2 = "FR", ISOCode3 = "FRA", Name = "France" };
+            Holder.Preferences.Edit().PutString("LastAlertSync", DateTime.UtcNow.AddDays(-25).ToString("yyyy-MM-ddTHH:mm:ss")).Commit();
+
+            AlertProcessor.FetchRecentCountryAlertsAsync(france);
+
+            // Issued twenty days ago, after the last sync.
+            Assert.NotNull(OrmAlert.Get(9005));
         }
 
         [Fact]

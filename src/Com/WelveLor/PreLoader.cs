@@ -284,9 +284,11 @@ namespace Com.WelveLor
                 _request.Headers.Add("Authorization", _instance.Token);
 
                 _response = await _client.SendAsync(_request);
-                // The retry body is read whatever its status, so a second failure can return an
-                // error body.
-                responseValue = await _response.Content.ReadAsStringAsync();
+                // Only a successful retry is read; a second failure returns the empty text.
+                if (_response.IsSuccessStatusCode)
+                {
+                    responseValue = await _response.Content.ReadAsStringAsync();
+                }
 
             }
             return responseValue;
@@ -416,7 +418,10 @@ namespace Com.WelveLor
                 _request.Headers.Add("Authorization", currentUser.Token);
 
                 _response = _client.SendAsync(_request).Result;
-                result = _response.Content.ReadAsStringAsync().Result;
+                if (_response.IsSuccessStatusCode)
+                {
+                    result = _response.Content.ReadAsStringAsync().Result;
+                }
 
             }
             // An empty or failed response leaves the stored traveller values untouched.

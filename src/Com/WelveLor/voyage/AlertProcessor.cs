@@ -71,8 +71,7 @@ namespace com.welvelor.voyage
                 client = new HttpClient();
                 client.Timeout = new TimeSpan(0, 0, 20);
 
-                // The retry calls the v1.0 path while the first attempt uses v1.1.
-                url = "https://" + server + "/v1.0/Alerts/AlertsActive?StartDate=" + StartDate.ToString("yyyy-MM-dd") + "&EndDate=" + EndDate.ToString("yyyy-MM-dd");
+                url = "https://" + server + "/v1.1/Alerts/AlertsActive?StartDate=" + StartDate.ToString("yyyy-MM-dd") + "&EndDate=" + EndDate.ToString("yyyy-MM-dd");
                 requestMsg = new HttpRequestMessage(HttpMethod.Get, url);
                 requestMsg.Headers.Add("Authorization", token);
                 response = client.SendAsync(requestMsg).Result;
@@ -115,10 +114,10 @@ namespace com.welvelor.voyage
 			DataHolder holder = DataHolder.getInstance();
 			string lastSync = holder.Preferences.GetString("LastAlertSync", null);
 
-            // Only the presence of "LastAlertSync" matters here; its stored time is not read.
+            // The window starts at the stored time of the last sync, or five days back without one.
             if (lastSync != null)
             {
-                EndDate = System.DateTime.UtcNow.AddDays(-1);
+                EndDate = DateTime.ParseExact(lastSync, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
             }
             else
             {

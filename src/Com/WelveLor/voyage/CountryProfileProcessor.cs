@@ -346,7 +346,8 @@ namespace com.welvelor.voyage
                     break;
                 case "Electricity": result = 2131099779; 
                     break;
-                case "Embassies / consulates": result = 2131099780; 
+                case "Embassies / consulates":
+                case "Embassies/consulates": result = 2131099780; 
                     break;
                 case "Emergency Services": result = 2131099742; 
                     break;
@@ -418,6 +419,7 @@ namespace com.welvelor.voyage
                     break;
                 case "Useful Links": result = 2131099822; 
                     break;
+                case "Warning":
                 case "Warnings": result = 2131099887; 
                     break;
                 // Every category not listed above, including an empty one, gets this id.

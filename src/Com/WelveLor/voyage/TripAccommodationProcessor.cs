@@ -133,9 +133,7 @@ namespace com.welvelor.voyage
                     requestTripActivity.Content = new StringContent(jsonString, Encoding.UTF8, "application/json");
                     responseTripActivity = httpClient.SendAsync(requestTripActivity).Result;
                     content = responseTripActivity.Content.ReadAsStringAsync().Result;
-                    // After a retry only 200 counts as success, even though the first attempt
-                    // accepts any 2xx code.
-                    if (responseTripActivity.StatusCode != System.Net.HttpStatusCode.OK)
+                    if (!responseTripActivity.IsSuccessStatusCode)
                     {
                         throw new Exception("Cannot add trip");
                     }
@@ -157,8 +155,8 @@ namespace com.welvelor.voyage
             OrmTripAccommodation.Delete(tripAccommodation.TripAccommodationGUID);
         }
         /// <summary>
-        /// A 2xx response counts as deleted. A failure other than 401 is not thrown, so the caller
-        /// goes on to delete the local row.
+        /// A 2xx response counts as deleted, and so does 404, since the server then holds no such
+        /// entry. Any other failure throws, so the caller keeps the local row.
         /// </summary>
         private static void DeleteSync(TripAccommodation tripAccommodation)
         {
@@ -191,9 +189,13 @@ namespace com.welvelor.voyage
                     requestTripActivity = new HttpRequestMessage(HttpMethod.Delete, requestUriString);
                     requestTripActivity.Headers.Add("Authorization", token);
                     responseTripActivity = httpClient.SendAsync(requestTripActivity).Result;
+                    if (responseTripActivity.IsSuccessStatusCode)
+                    {
+                        return;
+                    }
 
                     // After the retry, 404 means the entry is already gone from the server and is
-                    // treated as deleted. Any other status throws, even a 2xx.
+                    // treated as deleted. Any other failure throws.
                     if (responseTripActivity.StatusCode == System.Net.HttpStatusCode.NotFound)
                     {
                         Console.WriteLine("Trip accommodation not found.");
@@ -203,12 +205,16 @@ namespace com.welvelor.voyage
                         throw new Exception("Cannot delete accommodation");
                     }
                 }
+                else if (responseTripActivity.StatusCode != System.Net.HttpStatusCode.NotFound)
+                {
+                    throw new Exception("Cannot delete accommodation");
+                }
             }
         }
         /// <summary>
         /// Despite the name this is synchronous. It replaces the local accommodations of the trip
         /// with the server list, widens the trip's start and end to cover them, and deletes any
-        /// local row the server no longer returns.
+        /// synced local row the server no longer returns.
         /// </summary>
         public static void FetchTripAccommodationsAsync(Trip trip)
         {
@@ -297,8 +303,8 @@ namespace com.welvelor.voyage
                     found.Add(tripAccommodation);
                 }
             }
-            // Any local row whose GUID the server did not return is deleted, including entries
-            // still Pending upload.
+            // Any synced local row whose GUID the server did not return is deleted; entries still
+            // Pending upload are kept.
             foreach (TripAccommodation a in pendingInDB)
             {
                 bool isFound = false;
@@ -309,7 +315,7 @@ namespace com.welvelor.voyage
                         isFound = true;
                     }
                 }
-                if (!isFound)
+                if (!isFound && a.SyncStatus != TripAccommodation.SYNC_STATUS_PENDING)
                 {
                     OrmTripAccommodation.Delete(a.TripAccommodationGUID);
                 }
@@ -414,8 +420,12 @@ namespace com.welvelor.voyage
                     request = new HttpRequestMessage(HttpMethod.Put, requestUriString);
                     request.Headers.Add("Authorization", token);
                     response = httpClient.SendAsync(request).Result;
+                    if (response.IsSuccessStatusCode)
+                    {
+                        return;
+                    }
 
-                    // After a retry on 401, 404 is treated as done and anything else throws.
+                    // After a retry on 401, 404 is treated as done and any other failure throws.
                     if (response.StatusCode == System.Net.HttpStatusCode.NotFound)
                     {
                         Console.WriteLine("Trip not found.");
@@ -425,6 +435,10 @@ namespace com.welvelor.voyage
                     {
                         throw new Exception("Cannot action trip accommodation");
                     }
+                }
+                else if (response.StatusCode != System.Net.HttpStatusCode.NotFound)
+                {
+                    throw new Exception("Cannot action trip accommodation");
                 }
             }
         }

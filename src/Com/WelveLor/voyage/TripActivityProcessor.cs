@@ -145,7 +145,7 @@ namespace com.welvelor.voyage
             OrmTripActivity.Delete(tripActivity.TripActivityGUID);
         }
         /// <summary>
-        /// A failure other than 401 is not thrown, so the local row is still deleted.
+        /// A 2xx or 404 counts as deleted; any other failure throws, so the local row is kept.
         /// </summary>
         private static void DeleteSync(TripActivity tripActivity)
         {
@@ -178,9 +178,12 @@ namespace com.welvelor.voyage
                     requestTripActivity = new HttpRequestMessage(HttpMethod.Delete, requestUriString);
                     requestTripActivity.Headers.Add("Authorization", token);
                     responseTripActivity = httpClient.SendAsync(requestTripActivity).Result;
+                    if (responseTripActivity.IsSuccessStatusCode)
+                    {
+                        return;
+                    }
 
-                    // After the retry, 404 counts as already deleted. Every other status, 2xx
-                    // included, throws.
+                    // After the retry, 404 counts as already deleted. Every other failure throws.
                     if (responseTripActivity.StatusCode == System.Net.HttpStatusCode.NotFound)
                     {
                         Console.WriteLine("Trip activity not found.");
@@ -189,6 +192,10 @@ namespace com.welvelor.voyage
                     {
                         throw new Exception("Cannot delete activity");
                     }
+                }
+                else if (responseTripActivity.StatusCode != System.Net.HttpStatusCode.NotFound)
+                {
+                    throw new Exception("Cannot delete activity");
                 }
             }
         }
@@ -243,15 +250,20 @@ namespace com.welvelor.voyage
                 }
             }
             List<TripActivityJSON> tripsJSON = JsonConvert.DeserializeObject<List<TripActivityJSON>>(content);
-            // This is taken before saving, so local rows still Pending upload get deleted if the
-            // server does not return them.
+            // This is taken before saving; local rows still Pending upload are kept below even if
+            // the server does not return them.
             List<TripActivity> pendingInDB = OrmTripActivity.GetAll(trip.TripGUID);
             List<TripActivity> found = new List<TripActivity>();
             foreach (TripActivityJSON jsonTripActivity in tripsJSON)
             {
                 TripActivity tripActivity = ProcessTripActivityJSON(jsonTripActivity);
-                // The trip range is widened here before the UTC to local conversion below, so it
-                // compares UTC values. The accommodation download widens it after converting.
+                // Unlike accommodations, there is no fallback and no null check, so a failed
+                // location lookup throws and ends the whole download.
+                var location = LocationProcessor.FetchLocationAsync(tripActivity.LocationID);
+                tripActivity.StartDate = TimeZoneProcessor.UTCToLocalWindows(tripActivity.StartDateUTC, location.TimeZone);
+                tripActivity.EndDate = TimeZoneProcessor.UTCToLocalWindows(tripActivity.EndDateUTC, location.TimeZone);
+                // The trip range is widened after the UTC to local conversion, as the
+                // accommodation download does, so it compares local values.
                 if (trip.StartDate == null || trip.StartDate > tripActivity.StartDate)
                 {
                     trip.StartDate = tripActivity.StartDate;
@@ -261,11 +273,6 @@ namespace com.welvelor.voyage
                     trip.EndDate = tripActivity.EndDate;
                 }
                 OrmTrip.Save(trip);
-                // Unlike accommodations, there is no fallback and no null check, so a failed
-                // location lookup throws and ends the whole download.
-                var location = LocationProcessor.FetchLocationAsync(tripActivity.LocationID);
-                tripActivity.StartDate = TimeZoneProcessor.UTCToLocalWindows(tripActivity.StartDateUTC, location.TimeZone);
-                tripActivity.EndDate = TimeZoneProcessor.UTCToLocalWindows(tripActivity.EndDateUTC, location.TimeZone);
                 OrmTripActivity.Save(tripActivity);
                 found.Add(tripActivity);
             }
@@ -280,7 +287,7 @@ namespace com.welvelor.voyage
                         isFound = true;
                     }
                 }
-                if (!isFound)
+                if (!isFound && a.SyncStatus != TripActivity.SYNC_STATUS_PENDING)
                 {
                     OrmTripActivity.Delete(a.TripActivityGUID);
                 }

@@ -147,8 +147,7 @@ namespace com.welvelor.voyage
                 request.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
                 response = Client.SendAsync(request).Result;
                 Response = response.Content.ReadAsStringAsync().Result;
-                // The retry accepts only 200 OK, whereas the first attempt accepts any 2xx status.
-                if (response.StatusCode != HttpStatusCode.OK)
+                if (!response.IsSuccessStatusCode)
                 {
                     throw new Exception("Cannot add trip");
                 }
@@ -188,8 +187,8 @@ namespace com.welvelor.voyage
             request.Headers.Add("Authorization", token);
             response = Client.SendAsync(request).Result;
             Response = response.Content.ReadAsStringAsync().Result;
-            // A 401 leads to one retry with a new token. Any other failing status on this first
-            // attempt returns without throwing.
+            // A 401 leads to one retry with a new token. A 404 means the server holds no such leg;
+            // any other failing status throws, so the local leg is kept.
             if (response.IsSuccessStatusCode)
             {
                 Response = response.Content.ReadAsStringAsync().Result;
@@ -218,12 +217,17 @@ namespace com.welvelor.voyage
                 }
                 throw new Exception("Cannot delete trip");
             }
+            else if (response.StatusCode != HttpStatusCode.NotFound)
+            {
+                throw new Exception("Cannot delete trip");
+            }
         }
 
         /// <summary>
-        /// Downloads every leg of a trip and upserts each locally. It widens the trip's start and
-        /// end dates, converts leg times to the local zones of their locations, then removes local
-        /// legs the server no longer lists. Any exception propagates to ProcessTripJSON.
+        /// Downloads every leg of a trip and upserts each locally. It converts leg times to the
+        /// local zones of their locations, widens the trip's start and end dates with them, then
+        /// removes synced local legs the server no longer lists. Any exception propagates to
+        /// ProcessTripJSON.
         /// </summary>
         public static void FetchTripLegsAsync(Trip trip)
         {
@@ -277,20 +281,6 @@ namespace com.welvelor.voyage
             foreach (var jsonTripLeg in jsonTripLegs)
             {
                 var tripLeg = ProcessTripLegJSON(jsonTripLeg);
-                // The null check is needed because a lifted comparison against null is false.
-                // These dates are still the UTC values copied in ProcessTripLegJSON, since local
-                // conversion happens further down.
-                if (trip.StartDate > tripLeg.DepartureDate || trip.StartDate == null)
-                {
-                    trip.StartDate = tripLeg.DepartureDate;
-                }
-                if (trip.EndDate < tripLeg.ArrivalDate || trip.EndDate == null)
-                {
-                    trip.EndDate = tripLeg.ArrivalDate;
-                }
-                // The trip is saved on every iteration, so the dates widened so far persist even
-                // if a later leg throws.
-                OrmTrip.Save(trip);
                 var departureLocation = OrmLocation.Get(tripLeg.DepartureLocationID);
                 if (departureLocation == null)
                 {
@@ -315,12 +305,26 @@ namespace com.welvelor.voyage
                     }
                 }
                 tripLeg.ArrivalDate = TimeZoneProcessor.UTCToLocalWindows(tripLeg.ArrivalDateUTC, arrivalLocation.TimeZone);
+                // The null check is needed because a lifted comparison against null is false.
+                // These dates are the local times just converted, as the trip's dates are.
+                if (trip.StartDate > tripLeg.DepartureDate || trip.StartDate == null)
+                {
+                    trip.StartDate = tripLeg.DepartureDate;
+                }
+                if (trip.EndDate < tripLeg.ArrivalDate || trip.EndDate == null)
+                {
+                    trip.EndDate = tripLeg.ArrivalDate;
+                }
+                // The trip is saved on every iteration, so the dates widened so far persist even
+                // if a later leg throws.
+                OrmTrip.Save(trip);
                 // This is a second save of the same leg. It stores the converted local dates over
                 // the UTC copies written by ProcessTripLegJSON.
                 OrmTripLeg.Save(tripLeg);
                 processedTripLegList.Add(tripLeg);
             }
-            // Check for trip legs that are no longer returned from the server
+            // Check for trip legs that are no longer returned from the server; legs still
+            // Pending upload are kept.
             foreach (var localTripLeg in localTripLegs)
             {
                 var processed = false;
@@ -331,7 +335,7 @@ namespace com.welvelor.voyage
                         processed = true;
                     }
                 }
-                if (processed == false)
+                if (processed == false && localTripLeg.SyncStatus != TripLeg.SYNC_STATUS_PENDING)
                 {
                     OrmTripLeg.Delete(localTripLeg.TripLegGUID);
                 }
@@ -463,8 +467,8 @@ namespace com.welvelor.voyage
             request.Headers.Add("Authorization", token);
             response = Client.SendAsync(request).Result;
             Response = response.Content.ReadAsStringAsync().Result;
-            // A failing status other than 401 on the first attempt returns silently, so
-            // ProcessAction still applies the local status.
+            // A failing status other than 401 or 404 on the first attempt throws, so ProcessAction
+            // leaves the local status as it was.
             if (response.IsSuccessStatusCode)
             {
                 Response = response.Content.ReadAsStringAsync().Result;
@@ -490,6 +494,10 @@ namespace com.welvelor.voyage
                     Console.WriteLine("Trip not found.");
                     return;
                 }
+                throw new Exception("Cannot action trip segment");
+            }
+            else if (response.StatusCode != HttpStatusCode.NotFound)
+            {
                 throw new Exception("Cannot action trip segment");
             }
         }

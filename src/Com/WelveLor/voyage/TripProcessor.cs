@@ -368,8 +368,7 @@ namespace com.welvelor.voyage
                 request.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
                 response = Client.SendAsync(request).Result;
                 Response = response.Content.ReadAsStringAsync().Result;
-                // The retry accepts only 200 OK, whereas the first attempt accepts any 2xx status.
-                if (response.StatusCode != HttpStatusCode.OK)
+                if (!response.IsSuccessStatusCode)
                 {
                     throw new Exception("Cannot add trip");
                 }

@@ -98,7 +98,7 @@ namespace com.welvelor.voyage
         /// <summary>
         /// Synchronous despite its name. It mirrors the server's rentals into the local store, with
         /// pick-up and drop-off each in the local time of its own location, widens the trip's dates
-        /// and removes local rentals the server no longer lists. A location that cannot be found
+        /// and removes synced local rentals the server no longer lists. A location that cannot be found
         /// throws and ends the download.
         /// </summary>
         public static void FetchTripVehiclesAsync(Trip trip)
@@ -142,7 +142,7 @@ namespace com.welvelor.voyage
             }
             foreach (TripVehicle tripVehicle in inDB)
             {
-                if (!found.Contains(tripVehicle.TripVehicleGUID))
+                if (!found.Contains(tripVehicle.TripVehicleGUID) && tripVehicle.SyncStatus != TripVehicle.SYNC_STATUS_PENDING)
                 {
                     OrmTripVehicle.Delete(tripVehicle.TripVehicleGUID);
                 }
