@@ -71,6 +71,19 @@ namespace Voyage.Tests
         }
 
         [Fact]
+        public void SettingsDownloadedAgainAreKeptAsOneRow()
+        {
+            SettingsProcessor.FetchSettingsAsync();
+            SettingsProcessor.FetchSettingsAsync();
+
+            using (var database = new SQLite.SQLiteConnection(System.IO.Path.Combine(DataFolder, "VMVault.db3")))
+            {
+                Assert.Equal(1, database.Table<AppSettings>().Count());
+            }
+            Assert.Equal(Holder.Settings.CustomerID, OrmAppSettings.Get().CustomerID);
+        }
+
+        [Fact]
         public void FlightLookupByIataOrIcaoStoresEachFlightFound()
         {
             DateTime date = DateTime.UtcNow.Date.AddDays(7);

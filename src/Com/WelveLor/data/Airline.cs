@@ -8,11 +8,12 @@ namespace com.welvelor.data
     [Table("Airline")]
     public class Airline
     {
-        /// <summary>
-        /// There is no primary key, so the same airline can be stored more than once.
-        /// </summary>
         public string IATACode { get; set; }
         public string ICAOCode { get; set; }
+        /// <summary>
+        /// The name is the key, so Save updates an airline stored under the same name.
+        /// </summary>
+        [PrimaryKey]
         public string Name { get; set; }
     }
 }

@@ -9,9 +9,9 @@ namespace com.welvelor.data
     public class AppSettings
     {
         /// <summary>
-        /// There is no primary key, so updates by object fail and rows can only be queried,
-        /// inserted or deleted.
+        /// The key, so a customer's settings are one row that updates find.
         /// </summary>
+        [PrimaryKey]
         public int CustomerID { get; set; }
         public string CustomerGUID { get; set; }
         public bool AppEnabled { get; set; }

@@ -73,8 +73,7 @@ namespace com.welvelor.data
                 {
                     try
                     {
-                        // Airlines are matched on the exact Name. Duplicate names are possible,
-                        // and only the first match is returned.
+                        // Airlines are matched on the exact Name, which is unique.
                         var businesses = database.Query<Airline>("SELECT * FROM Airline WHERE Name = ?", Name);
                         if (businesses.Count > 0)
                             airline = businesses[0];
@@ -135,8 +134,7 @@ namespace com.welvelor.data
                 Insert(airline);
             else
             {
-                // Airline has no primary key, so sqlite-net Update throws here; the exception is
-                // only logged, and a renamed or changed airline is not written.
+                // Update finds the stored row by its Name, the table's primary key.
                 Update(airline);
             }
         }

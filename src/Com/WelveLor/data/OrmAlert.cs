@@ -87,7 +87,7 @@ namespace com.welvelor.data
                     try
                     {
                         // Read table row 
-                        List<Alert> AlertList = Database.Query<Alert>("SELECT * FROM Alerts WHERE Country = ? AND AlertDateTime > ? AND ReadStatus <> ? ORDER BY AlertDateTime DESC", country.ISOCode3, DateTime.UtcNow.AddDays(-7).Date, "Cleared");        // Get Alert data from Databae
+                        List<Alert> AlertList = Database.Query<Alert>("SELECT * FROM Alerts WHERE Country = ? AND AlertDateTime > ? AND ( ReadStatus IS NULL OR ReadStatus <> ? ) ORDER BY AlertDateTime DESC", country.ISOCode3, DateTime.UtcNow.AddDays(-7).Date, "Cleared");        // Get Alert data from Databae
                         // The rows are copied one by one into the list created above.
                         foreach(Alert a in AlertList)
                         {
@@ -186,9 +186,8 @@ namespace com.welvelor.data
                         // Need to return the item from teh quesry
                         foreach (Alert a in AlertList)
                         {
-                            // Dictionary.Add throws on a duplicate AlertID. The empty catch below
-                            // then returns only the entries added before that row.
-                            r.Add(a.AlertID, a);
+                            // A later row with an AlertID already added is skipped.
+                            r.TryAdd(a.AlertID, a);
                         }
                     }
                     catch { }

@@ -115,19 +115,16 @@ namespace com.welvelor.data
         /// <param name="AppSettings">AppSettings to be saved</param>
         public static void Save(AppSettings AppSettings)
         {
-            // Insert or update depends on whether a CustomerID -1 row exists, not on the key of
-            // the settings passed in. Once that row exists, every save goes to Update, which
-            // matches on the passed object's primary key.
-            AppSettings OrmAll = GetInstance();
-            if (OrmAll == null)
+            // The stored settings are updated when they belong to the same customer, the table's
+            // primary key; otherwise the settings passed in are inserted.
+            AppSettings OrmAll = Get();
+            if (OrmAll == null || OrmAll.CustomerID != AppSettings.CustomerID)
             {
                 // Check if it is already in the database//
                 Insert(AppSettings);        // Insert            
             }
             else
             {
-                // If the passed settings have a different primary key from the stored row, Update
-                // changes no row.
                 Update(AppSettings);            // Update existing database
             }
         }

@@ -54,9 +54,8 @@ namespace com.welvelor.data
                         // Need to return the item from teh quesry
                         foreach (Country row in CountryList)
                         {
-                            // Dictionary.Add throws on a duplicate ISOCode3, and the empty catch
-                            // returns whatever was added before that row.
-                            r.Add(row.ISOCode3, row);
+                            // A later row with an ISOCode3 already added is skipped.
+                            r.TryAdd(row.ISOCode3, row);
                         }
                     }
                     catch { }

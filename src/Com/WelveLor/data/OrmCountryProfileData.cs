@@ -53,9 +53,8 @@ namespace com.welvelor.data
                         // Need to return the item from teh quesry
                         foreach (CountryProfileData row in DataList)
                         {
-                            // Two rows with the same Category make Add throw. The empty catch then
-                            // returns only the categories added so far.
-                            r.Add(row.Category, row);
+                            // A later row with a Category already added is skipped.
+                            r.TryAdd(row.Category, row);
                         }
                     }
                     catch { }
