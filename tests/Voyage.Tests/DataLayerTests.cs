@@ -54,7 +54,8 @@ namespace Voyage.Tests
             OrmTripLeg.Save(later);
             OrmTripLeg.Save(landing);
             TripAccommodation arriving = new TripAccommodation { StartDateUTC = now.AddHours(2), EndDateUTC = now.AddDays(2), StartDate = now.AddHours(2), EndDate = now.AddDays(2) };
-            TripAccommodation leaving = new TripAccommodation { StartDateUTC = now.AddDays(-3), EndDateUTC = now.AddHours(-1), StartDate = now.AddDays(-3), EndDate = now.AddHours(-1), CheckedIn = 1 };
+            // Ended an hour ago in Tokyo, where the local clock is nine hours ahead.
+            TripAccommodation leaving = new TripAccommodation { StartDateUTC = now.AddDays(-3), EndDateUTC = now.AddHours(-1), StartDate = now.AddDays(-3).AddHours(9), EndDate = now.AddHours(8), CheckedIn = 1 };
             OrmTripAccommodation.Save(arriving);
             OrmTripAccommodation.Save(leaving);
 
@@ -75,6 +76,41 @@ namespace Voyage.Tests
 
             Assert.Equal(2, OrmTripLegProperty.GetAll(legGuid).Count);
             Assert.Equal("202", OrmTripLegProperty.Get(legGuid, "FlightNumber").Value);
+
+            OrmTripLegProperty.Delete(legGuid);
+            Assert.Empty(OrmTripLegProperty.GetAll(legGuid));
+        }
+
+        [Fact]
+        public void AnOngoingActivityIsListedAndTheSoonestRentalIsNext()
+        {
+            DateTime now = DateTime.UtcNow;
+            // Ends in two hours in New York, where the local clock is five hours behind.
+            TripActivity tour = new TripActivity { StartDateUTC = now.AddHours(-1), EndDateUTC = now.AddHours(2), StartDate = now.AddHours(-6), EndDate = now.AddHours(-3) };
+            OrmTripActivity.Save(tour);
+            TripVehicle soon = new TripVehicle { PickupDateUTC = now.AddDays(1), DropOffDateUTC = now.AddDays(2) };
+            OrmTripVehicle.Save(soon);
+            OrmTripVehicle.Save(new TripVehicle { PickupDateUTC = now.AddDays(5), DropOffDateUTC = now.AddDays(6) });
+
+            Assert.Contains(com.welvelor.UI.Trip.SegmentProcessor.GetNextEvents(), e => e is com.welvelor.UI.Trip.SegmentPart part && part.TripSegement is TripActivity);
+            Assert.Equal(soon.TripVehicleGUID, OrmTripVehicle.GetNext().TripVehicleGUID);
+        }
+
+        [Fact]
+        public void AnAlertWithoutReadStatusIsListedForItsCountry()
+        {
+            OrmAlert.Save(new Alert { AlertID = 7001, Country = "FRA", AlertDateTime = DateTime.UtcNow, ReadStatus = null });
+
+            Assert.Contains(OrmAlert.GetByCountry(new Country { ISOCode3 = "FRA" }), a => a.AlertID == 7001);
+        }
+
+        [Fact]
+        public void AnAirlineSavedAgainUnderItsNameIsUpdated()
+        {
+            OrmAirline.Save(new Airline { IATACode = "NB", ICAOCode = "NBX", Name = "Nordbird" });
+            OrmAirline.Save(new Airline { IATACode = "NQ", ICAOCode = "NQX", Name = "Nordbird" });
+
+            Assert.Equal("NQX", Assert.Single(OrmAirline.GetAll()).ICAOCode);
         }
     }
 }

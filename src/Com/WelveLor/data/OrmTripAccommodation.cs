@@ -168,8 +168,8 @@ namespace com.welvelor.data
 		}
 		
 		/// <summary>
-		/// Returns stays not checked out whose EndDate has passed. This compares the EndDate
-		/// column, not EndDateUTC, against the UTC time now.
+		/// Returns stays not checked out whose end has passed, comparing EndDateUTC with the UTC
+		/// time now.
 		/// </summary>
 		public static List<TripAccommodation> GetPendingCheckOuts()
         {
@@ -187,7 +187,7 @@ namespace com.welvelor.data
 					try
 					{
 						// Build command
-						tripAccommodations = conn.Query<TripAccommodation>("SELECT * FROM TripAccommodation WHERE EndDate <=? AND CheckedOut = 0", new Object[] { System.DateTime.UtcNow });
+						tripAccommodations = conn.Query<TripAccommodation>("SELECT * FROM TripAccommodation WHERE EndDateUTC <=? AND CheckedOut = 0", new Object[] { System.DateTime.UtcNow });
 					}
 					catch (Exception ex)
 					{

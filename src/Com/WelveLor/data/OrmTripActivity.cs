@@ -132,8 +132,8 @@ namespace com.welvelor.data
 		}
 		
 		/// <summary>
-		/// Returns the earliest-starting activity that starts now or later, or whose EndDate has
-		/// not passed. The end test uses the EndDate column, not a UTC column.
+		/// Returns the earliest-starting activity that starts now or later, or whose end has not
+		/// passed in UTC.
 		/// </summary>
 		public static TripActivity GetNext()
 		{
@@ -150,7 +150,7 @@ namespace com.welvelor.data
 					try
 					{
 						// Build command
-						var list = conn.Query<TripActivity>("SELECT * FROM TripActivity WHERE StartDateUTC >= ? OR EndDate >= ? ORDER BY StartDateUTC LIMIT 1", new Object[] { System.DateTime.UtcNow, System.DateTime.UtcNow });
+						var list = conn.Query<TripActivity>("SELECT * FROM TripActivity WHERE StartDateUTC >= ? OR EndDateUTC >= ? ORDER BY StartDateUTC LIMIT 1", new Object[] { System.DateTime.UtcNow, System.DateTime.UtcNow });
 						if (list.Count > 0)
 						{
 							// Get first item
@@ -170,7 +170,7 @@ namespace com.welvelor.data
 		}
 		
 		/// <summary>
-		/// Returns null, not an empty list, if the query fails. The filter is on EndDate and the
+		/// Returns null, not an empty list, if the query fails. The filter is on EndDateUTC and the
 		/// sort is on StartDateUTC.
 		/// </summary>
 		public static List<TripActivity> GetOngoingAndFuture()
@@ -188,7 +188,7 @@ namespace com.welvelor.data
 					try
 					{
 						// Build command
-						tripActivities = conn.Query<TripActivity>("SELECT * FROM TripActivity WHERE EndDate >= ? ORDER BY StartDateUTC", new Object[] { System.DateTime.UtcNow });
+						tripActivities = conn.Query<TripActivity>("SELECT * FROM TripActivity WHERE EndDateUTC >= ? ORDER BY StartDateUTC", new Object[] { System.DateTime.UtcNow });
 					}
 					catch (Exception ex)
 					{

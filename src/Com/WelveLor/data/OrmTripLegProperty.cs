@@ -186,8 +186,7 @@ namespace com.welvelor.data
         }
 
         /// <summary>
-        /// Deletes with only TripLegGUID set on the placeholder. sqlite-net deletes by primary key,
-        /// so the result depends on which column TripLegProperty marks as its key.
+        /// Deletes every property row of the leg.
         /// </summary>
         public static void Delete(string TripLegGUID)
         {
@@ -198,7 +197,7 @@ namespace com.welvelor.data
             {
                 using (SQLiteConnection conn = new SQLiteConnection(FilePath))
                 {
-                    int result = conn.Delete(new TripLegProperty() { TripLegGUID = TripLegGUID });
+                    int result = conn.Execute("DELETE FROM TripLegProperty WHERE TripLegGUID = ?", TripLegGUID);
                     conn.Commit();
                 }
             }

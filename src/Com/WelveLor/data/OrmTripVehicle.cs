@@ -89,8 +89,8 @@ namespace com.welvelor.data
         }
 
         /// <summary>
-        /// Any vehicle not yet picked up or not yet dropped off qualifies, and the descending sort
-        /// returns the latest pickup rather than the soonest one.
+        /// Any vehicle not yet picked up or not yet dropped off qualifies; the soonest pickup comes
+        /// first.
         /// </summary>
         public static TripVehicle GetNext()
         {
@@ -105,9 +105,7 @@ namespace com.welvelor.data
                 {
                     try
                     {
-                        // With several future rentals, the one furthest in the future comes back
-                        // first.
-                        var results = conn.Query<TripVehicle>("SELECT * FROM TripVehicle WHERE PickupDateUTC >= ? OR DropOffDateUTC >= ? ORDER BY PickupDateUTC DESC LIMIT 1", DateTime.UtcNow, DateTime.UtcNow);
+                        var results = conn.Query<TripVehicle>("SELECT * FROM TripVehicle WHERE PickupDateUTC >= ? OR DropOffDateUTC >= ? ORDER BY PickupDateUTC LIMIT 1", DateTime.UtcNow, DateTime.UtcNow);
 
                         if (results.Count > 0)
                             retVal = results[0];
