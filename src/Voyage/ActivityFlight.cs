@@ -84,11 +84,14 @@ namespace Voyage
             StartActivityForResult(new Intent(Application.Context, typeof(ActivityAirline)), 0);
         }
         /// <summary>
-        /// Runs on every focus change, whether the field gains or loses focus.
+        /// Opens the picker only when the field gains focus, as the date field does.
         /// </summary>
         private void AirlineSelect_Focus(object sender, EventArgs eventArgs)
         {
-            StartActivityForResult(new Intent(Application.Context, typeof(ActivityAirline)), 0);
+            if (textEditFlightAirline.HasFocus)
+            {
+                StartActivityForResult(new Intent(Application.Context, typeof(ActivityAirline)), 0);
+            }
         }
 
         private void PopulateData()

@@ -153,14 +153,14 @@ namespace Voyage
                 {
                     locations = LocationProcessor.FetchSummaryLocationAsync(newText, LocationType);
                 }
+                // The adapter list is replaced on the UI thread, and the filter then refreshes
+                // the list view.
                 RunOnUiThread(() =>
                 {
-                    progressBarDialog.Hide();
+                    progressBarDialog.Dismiss();
+                    adapter._items = locations;
+                    adapter.Filter.InvokeFilter(newText);
                 });
-                // The adapter list is replaced off the UI thread, and the filter then refreshes
-                // the list view.
-                adapter._items = locations;
-                adapter.Filter.InvokeFilter(newText);
             }
             catch (Exception e)
             {
@@ -168,7 +168,7 @@ namespace Voyage
                 {
                     RunOnUiThread(() =>
                     {
-                        progressBarDialog.Hide();
+                        progressBarDialog.Dismiss();
                     });
                 }
                 DisplayLocationError("Location Lookup Error", "An error occurred while looking up locations. Please check your Internet connection and try again.");
@@ -202,7 +202,7 @@ namespace Voyage
 
                 RunOnUiThread(() =>
                 {
-                    progressBarDialog.Hide();
+                    progressBarDialog.Dismiss();
                 });
 
                 // The caller gets the picked location ID together with the Direction it passed in,
@@ -220,7 +220,7 @@ namespace Voyage
                 {
                     RunOnUiThread(() =>
                     {
-                        progressBarDialog.Hide();
+                        progressBarDialog.Dismiss();
                     });
                 }
                 DisplayLocationError("Location Error", "An error occurred while fetching your location. Please check your Internet connection and try again.");

@@ -304,6 +304,13 @@ namespace Voyage
             var flightInfo = flightInfoListView
                 .GetItemAtPosition(e.Position)
                 .Cast<FlightInfo>();
+            // An airport that could not be loaded in OnCreate leaves the flight without a place
+            // to save it at.
+            if (!AirportDictionary.ContainsKey(flightInfo.DepartureAirport) || !AirportDictionary.ContainsKey(flightInfo.ArrivalAirport))
+            {
+                Toast.MakeText(this, "Could not fetch the flight's airports. Make sure you have an internet connection", ToastLength.Short).Show();
+                return;
+            }
             // Create a TripLeg from the FlightInfo
             TripLeg tripLeg = SaveTripLeg(flightInfo);
             Intent intent = new Intent(this, typeof(ActivityTripSegment));

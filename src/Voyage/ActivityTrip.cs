@@ -72,8 +72,15 @@ namespace Voyage
         {
             base.OnResume();
             // Each call rebuilds the lists and the dictionary from scratch, so calling it again
-            // never duplicates entries.
-            DisplayTripSegments();
+            // never duplicates entries. A failure shows the error dialog, as in OnCreate.
+            try
+            {
+                DisplayTripSegments();
+            }
+            catch (Exception)
+            {
+                Error();
+            }
             tripListView.Adapter = new TripSegmentAdapter(this, segmentPartDictionary);
         }
 

@@ -147,9 +147,12 @@ namespace Voyage
 
         private void TextViewActivityLocation_Focus(object sender, EventArgs eventArgs)
         {
-            var intent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
-            intent.PutExtra("Direction", "Start");
-            StartActivityForResult(intent, 0);
+            if (TextViewActivityLocation.HasFocus)
+            {
+                var intent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
+                intent.PutExtra("Direction", "Start");
+                StartActivityForResult(intent, 0);
+            }
         }
 
         private void TextViewActivityStartDate_OnClick(object sender, EventArgs eventArgs)
@@ -178,19 +181,22 @@ namespace Voyage
 
         private void TextViewActivityStartDate_Focus(object sender, EventArgs eventArgs)
         {
-            var timePickerFragment = TimePickerFragment.NewInstance(delegate (DateTime time)
+            if (TextViewActivityStartDate.HasFocus)
             {
-                activityStartDate = new DateTime(activityStartDate.Year, activityStartDate.Month, activityStartDate.Day, time.Hour, time.Minute, 0);
-                TextViewActivityStartDate.Text = activityStartDate.ToString("D") + " " + activityStartDate.ToString("t");
-            });
-            timePickerFragment.Show(this.FragmentManager, TimePickerFragment.TAG);
+                var timePickerFragment = TimePickerFragment.NewInstance(delegate (DateTime time)
+                {
+                    activityStartDate = new DateTime(activityStartDate.Year, activityStartDate.Month, activityStartDate.Day, time.Hour, time.Minute, 0);
+                    TextViewActivityStartDate.Text = activityStartDate.ToString("D") + " " + activityStartDate.ToString("t");
+                });
+                timePickerFragment.Show(this.FragmentManager, TimePickerFragment.TAG);
 
-            var datepickerFragment = DatePickerFragment.NewInstance(delegate (DateTime date)
-            {
-                activityStartDate = new DateTime(date.Year, date.Month, date.Day, activityStartDate.Hour, activityStartDate.Minute, 0);
-                TextViewActivityStartDate.Text = activityStartDate.ToString("D") + " " + activityStartDate.ToString("t");
-            });
-            datepickerFragment.Show(this.FragmentManager, DatePickerFragment.TAG);
+                var datepickerFragment = DatePickerFragment.NewInstance(delegate (DateTime date)
+                {
+                    activityStartDate = new DateTime(date.Year, date.Month, date.Day, activityStartDate.Hour, activityStartDate.Minute, 0);
+                    TextViewActivityStartDate.Text = activityStartDate.ToString("D") + " " + activityStartDate.ToString("t");
+                });
+                datepickerFragment.Show(this.FragmentManager, DatePickerFragment.TAG);
+            }
         }
 
         private void TextViewActivityEndDate_OnClick(object sender, EventArgs eventArgs)
@@ -214,19 +220,22 @@ namespace Voyage
 
         private void TextViewActivityEndDate_Focus(object sender, EventArgs eventArgs)
         {
-            var timePickerFragment = TimePickerFragment.NewInstance(delegate (DateTime time)
+            if (TextViewActivityEndDate.HasFocus)
             {
-                activityEndDate = new DateTime(activityEndDate.Year, activityEndDate.Month, activityEndDate.Day, time.Hour, time.Minute, 0);
-                TextViewActivityEndDate.Text = activityEndDate.ToString("D") + " " + activityEndDate.ToString("t");
-            });
-            timePickerFragment.Show(this.FragmentManager, TimePickerFragment.TAG);
+                var timePickerFragment = TimePickerFragment.NewInstance(delegate (DateTime time)
+                {
+                    activityEndDate = new DateTime(activityEndDate.Year, activityEndDate.Month, activityEndDate.Day, time.Hour, time.Minute, 0);
+                    TextViewActivityEndDate.Text = activityEndDate.ToString("D") + " " + activityEndDate.ToString("t");
+                });
+                timePickerFragment.Show(this.FragmentManager, TimePickerFragment.TAG);
 
-            var datepickerFragment = DatePickerFragment.NewInstance(delegate (DateTime date)
-            {
-                activityEndDate = new DateTime(date.Year, date.Month, date.Day, activityEndDate.Hour, activityEndDate.Minute, 0);
-                TextViewActivityEndDate.Text = activityEndDate.ToString("D") + " " + activityEndDate.ToString("t");
-            });
-            datepickerFragment.Show(this.FragmentManager, DatePickerFragment.TAG);
+                var datepickerFragment = DatePickerFragment.NewInstance(delegate (DateTime date)
+                {
+                    activityEndDate = new DateTime(date.Year, date.Month, date.Day, activityEndDate.Hour, activityEndDate.Minute, 0);
+                    TextViewActivityEndDate.Text = activityEndDate.ToString("D") + " " + activityEndDate.ToString("t");
+                });
+                datepickerFragment.Show(this.FragmentManager, DatePickerFragment.TAG);
+            }
         }
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
@@ -287,6 +296,13 @@ namespace Voyage
                     delete_question_alert.Show();
                     break;
                 case Resource.Id.save:
+                    // The location's time zone turns the times into UTC, so without a location
+                    // the screen stays open with a toast.
+                    if (activityLocation == null)
+                    {
+                        Toast.MakeText(this, "Activity location is missing. Please select a location", ToastLength.Short).Show();
+                        break;
+                    }
                     // The Ok result is set before saving and finishing, so the calling screen
                     // receives Ok when it resumes.
                     SetResult(Result.Ok, data);

@@ -204,10 +204,13 @@ namespace Voyage
 
         void PickUpLocationSelect_Focus(object sender, EventArgs eventArgs)
         {
-            Intent intent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
-            intent.PutExtra("Direction", "Start");
-            intent.PutExtra("LocationType", "Car Rental");
-            StartActivityForResult(intent, 0);
+            if (TextViewPickUpLocation.HasFocus)
+            {
+                Intent intent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
+                intent.PutExtra("Direction", "Start");
+                intent.PutExtra("LocationType", "Car Rental");
+                StartActivityForResult(intent, 0);
+            }
         }
 
         void PickUpDateSelect_OnClick(object sender, EventArgs eventArgs)
@@ -239,21 +242,24 @@ namespace Voyage
 
         void PickUpDateSelect_Focus(object sender, EventArgs eventArgs)
         {
-            TimePickerFragment timeDialog = TimePickerFragment.NewInstance(time =>
+            if (TextViewPickUpDate.HasFocus)
             {
-                pickUpDate = new DateTime(pickUpDate.Year, pickUpDate.Month, pickUpDate.Day, time.Hour, time.Minute, 0);
-                TextViewPickUpDate.Text = pickUpDate.ToString("D") + " " + pickUpDate.ToString("t");
-            });
+                TimePickerFragment timeDialog = TimePickerFragment.NewInstance(time =>
+                {
+                    pickUpDate = new DateTime(pickUpDate.Year, pickUpDate.Month, pickUpDate.Day, time.Hour, time.Minute, 0);
+                    TextViewPickUpDate.Text = pickUpDate.ToString("D") + " " + pickUpDate.ToString("t");
+                });
 
-            timeDialog.Show(FragmentManager, TimePickerFragment.TAG);
+                timeDialog.Show(FragmentManager, TimePickerFragment.TAG);
 
-            DatePickerFragment dateDialog = DatePickerFragment.NewInstance(date =>
-            {
-                pickUpDate = new DateTime(date.Year, date.Month, date.Day, pickUpDate.Hour, pickUpDate.Minute, 0);
-                TextViewPickUpDate.Text = pickUpDate.ToString("D") + " " + pickUpDate.ToString("t");
-            });
+                DatePickerFragment dateDialog = DatePickerFragment.NewInstance(date =>
+                {
+                    pickUpDate = new DateTime(date.Year, date.Month, date.Day, pickUpDate.Hour, pickUpDate.Minute, 0);
+                    TextViewPickUpDate.Text = pickUpDate.ToString("D") + " " + pickUpDate.ToString("t");
+                });
 
-            dateDialog.Show(FragmentManager, DatePickerFragment.TAG);
+                dateDialog.Show(FragmentManager, DatePickerFragment.TAG);
+            }
         }
         #endregion
         #region dropoff
@@ -267,10 +273,13 @@ namespace Voyage
 
         void DropOffLocationSelect_Focus(object sender, EventArgs eventArgs)
         {
-            Intent intent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
-            intent.PutExtra("Direction", "End");
-            intent.PutExtra("LocationType", "Car Rental");
-            StartActivityForResult(intent, 0);
+            if (TextViewDropOffLocation.HasFocus)
+            {
+                Intent intent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
+                intent.PutExtra("Direction", "End");
+                intent.PutExtra("LocationType", "Car Rental");
+                StartActivityForResult(intent, 0);
+            }
         }
 
         void DropOffDateSelect_OnClick(object sender, EventArgs eventArgs)
@@ -294,21 +303,24 @@ namespace Voyage
 
         void DropOffDateSelect_Focus(object sender, EventArgs eventArgs)
         {
-            TimePickerFragment timeDialog = TimePickerFragment.NewInstance(time =>
+            if (TextViewDropOffDate.HasFocus)
             {
-                dropOffDate = new DateTime(dropOffDate.Year, dropOffDate.Month, dropOffDate.Day, time.Hour, time.Minute, 0);
-                TextViewDropOffDate.Text = dropOffDate.ToString("D") + " " + dropOffDate.ToString("t");
-            });
+                TimePickerFragment timeDialog = TimePickerFragment.NewInstance(time =>
+                {
+                    dropOffDate = new DateTime(dropOffDate.Year, dropOffDate.Month, dropOffDate.Day, time.Hour, time.Minute, 0);
+                    TextViewDropOffDate.Text = dropOffDate.ToString("D") + " " + dropOffDate.ToString("t");
+                });
 
-            timeDialog.Show(FragmentManager, TimePickerFragment.TAG);
+                timeDialog.Show(FragmentManager, TimePickerFragment.TAG);
 
-            DatePickerFragment dateDialog = DatePickerFragment.NewInstance(date =>
-            {
-                dropOffDate = new DateTime(date.Year, date.Month, date.Day, dropOffDate.Hour, dropOffDate.Minute, 0);
-                TextViewDropOffDate.Text = dropOffDate.ToString("D") + " " + dropOffDate.ToString("t");
-            });
+                DatePickerFragment dateDialog = DatePickerFragment.NewInstance(date =>
+                {
+                    dropOffDate = new DateTime(date.Year, date.Month, date.Day, dropOffDate.Hour, dropOffDate.Minute, 0);
+                    TextViewDropOffDate.Text = dropOffDate.ToString("D") + " " + dropOffDate.ToString("t");
+                });
 
-            dateDialog.Show(FragmentManager, DatePickerFragment.TAG);
+                dateDialog.Show(FragmentManager, DatePickerFragment.TAG);
+            }
         }
         #endregion
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
@@ -387,6 +399,13 @@ namespace Voyage
 
                     break;
                 case Resource.Id.menu_trip_car_rental_save:
+                    // Each end's time zone turns its time into UTC, so without both locations the
+                    // screen stays open with a toast.
+                    if (pickUpLocation == null || dropOffLocation == null)
+                    {
+                        Toast.MakeText(this, "Pick up or drop off location is missing. Please select both locations", ToastLength.Short).Show();
+                        break;
+                    }
                     // The result is set before Finish so the calling screen receives Ok. Save runs
                     // synchronously, so the record is written before the activity closes.
                     SetResult(Result.Ok, intent);

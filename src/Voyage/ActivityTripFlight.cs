@@ -262,12 +262,16 @@ namespace Voyage
             this.StartActivityForResult(activityIntent, 0);
         }
         /// <summary>
-        /// Focus and click both start the picker, so a tap that also gives focus can open it twice.
+        /// Focus and click both start the picker; focus only when the field gains it, not when it
+        /// loses it.
         /// </summary>
         private void AirlineSelect_Focus(Object sender, EventArgs eventArgs)
         {
-            var activityIntent = new Intent(Application.Context, typeof(ActivityAirline));
-            this.StartActivityForResult(activityIntent, 0);
+            if (TextViewAirline.HasFocus)
+            {
+                var activityIntent = new Intent(Application.Context, typeof(ActivityAirline));
+                this.StartActivityForResult(activityIntent, 0);
+            }
         }
 
         private void DepartureLocationSelect_OnClick(Object sender, EventArgs eventArgs)
@@ -282,10 +286,13 @@ namespace Voyage
 
         private void DepartureLocationSelect_Focus(Object sender, EventArgs eventArgs)
         {
-            var activityIntent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
-            activityIntent.PutExtra("Direction", "Start");
-            activityIntent.PutExtra("LocationType", "Airport");
-            this.StartActivityForResult(activityIntent, 0);
+            if (TextViewDepartureLocation.HasFocus)
+            {
+                var activityIntent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
+                activityIntent.PutExtra("Direction", "Start");
+                activityIntent.PutExtra("LocationType", "Airport");
+                this.StartActivityForResult(activityIntent, 0);
+            }
         }
 
         private void DepartureDateSelect_OnClick(Object sender, EventArgs eventArgs)
@@ -318,22 +325,25 @@ namespace Voyage
 
         private void DepartureDateSelect_Focus(Object sender, EventArgs eventArgs)
         {
-            com.welvelor.TimePickerFragment myTimeFragment = com.welvelor.TimePickerFragment.NewInstance(
-                delegate (DateTime time)
-                {
-                    departureDate = new DateTime(departureDate.Year, departureDate.Month, departureDate.Day, time.Hour, time.Minute, 0);
-                    TextViewDepartureDate.Text = departureDate.ToString("D") + " " + departureDate.ToString("t");
+            if (TextViewDepartureDate.HasFocus)
+            {
+                com.welvelor.TimePickerFragment myTimeFragment = com.welvelor.TimePickerFragment.NewInstance(
+                    delegate (DateTime time)
+                    {
+                        departureDate = new DateTime(departureDate.Year, departureDate.Month, departureDate.Day, time.Hour, time.Minute, 0);
+                        TextViewDepartureDate.Text = departureDate.ToString("D") + " " + departureDate.ToString("t");
 
-                });
-            myTimeFragment.Show(this.FragmentManager, com.welvelor.TimePickerFragment.TAG);
+                    });
+                myTimeFragment.Show(this.FragmentManager, com.welvelor.TimePickerFragment.TAG);
 
-            DatePickerFragment myDateFragment = Com.Welvelor.UI.DatePickerFragment.NewInstance(
-                delegate (DateTime date)
-                {
-                    departureDate = new DateTime(date.Year, date.Month, date.Day, departureDate.Hour, departureDate.Minute, 0);
-                    TextViewDepartureDate.Text = departureDate.ToString("D") + " " + departureDate.ToString("t");
-                });
-            myDateFragment.Show(this.FragmentManager, DatePickerFragment.TAG);
+                DatePickerFragment myDateFragment = Com.Welvelor.UI.DatePickerFragment.NewInstance(
+                    delegate (DateTime date)
+                    {
+                        departureDate = new DateTime(date.Year, date.Month, date.Day, departureDate.Hour, departureDate.Minute, 0);
+                        TextViewDepartureDate.Text = departureDate.ToString("D") + " " + departureDate.ToString("t");
+                    });
+                myDateFragment.Show(this.FragmentManager, DatePickerFragment.TAG);
+            }
         }
 
         private void ArrivalLocationSelect_OnClick(Object sender, EventArgs eventArgs)
@@ -346,10 +356,13 @@ namespace Voyage
 
         private void ArrivalLocationSelect_Focus(Object sender, EventArgs eventArgs)
         {
-            var activityIntent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
-            activityIntent.PutExtra("Direction", "End");
-            activityIntent.PutExtra("LocationType", "Airport");
-            this.StartActivityForResult(activityIntent, 0);
+            if (TextViewArrivalLocation.HasFocus)
+            {
+                var activityIntent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
+                activityIntent.PutExtra("Direction", "End");
+                activityIntent.PutExtra("LocationType", "Airport");
+                this.StartActivityForResult(activityIntent, 0);
+            }
         }
 
         private void ArrivalDateSelect_OnClick(Object sender, EventArgs eventArgs)
@@ -376,22 +389,25 @@ namespace Voyage
 
         private void ArrivalDateSelect_Focus(Object sender, EventArgs eventArgs)
         {
-            com.welvelor.TimePickerFragment myTimeFragment = com.welvelor.TimePickerFragment.NewInstance(
-                delegate (DateTime time)
-                {
-                    arrivalDate = new DateTime(arrivalDate.Year, arrivalDate.Month, arrivalDate.Day, time.Hour, time.Minute, 0);
-                    TextViewArrivalDate.Text = arrivalDate.ToString("D") + " " + arrivalDate.ToString("t");
+            if (TextViewArrivalDate.HasFocus)
+            {
+                com.welvelor.TimePickerFragment myTimeFragment = com.welvelor.TimePickerFragment.NewInstance(
+                    delegate (DateTime time)
+                    {
+                        arrivalDate = new DateTime(arrivalDate.Year, arrivalDate.Month, arrivalDate.Day, time.Hour, time.Minute, 0);
+                        TextViewArrivalDate.Text = arrivalDate.ToString("D") + " " + arrivalDate.ToString("t");
 
-                });
-            myTimeFragment.Show(this.FragmentManager, com.welvelor.TimePickerFragment.TAG);
+                    });
+                myTimeFragment.Show(this.FragmentManager, com.welvelor.TimePickerFragment.TAG);
 
-            DatePickerFragment myDateFragment = Com.Welvelor.UI.DatePickerFragment.NewInstance(
-                delegate (DateTime date)
-                {
-                    arrivalDate = new DateTime(date.Year, date.Month, date.Day, arrivalDate.Hour, arrivalDate.Minute, 0);
-                    TextViewArrivalDate.Text = arrivalDate.ToString("D") + " " + arrivalDate.ToString("t");
-                });
-            myDateFragment.Show(this.FragmentManager, DatePickerFragment.TAG);
+                DatePickerFragment myDateFragment = Com.Welvelor.UI.DatePickerFragment.NewInstance(
+                    delegate (DateTime date)
+                    {
+                        arrivalDate = new DateTime(date.Year, date.Month, date.Day, arrivalDate.Hour, arrivalDate.Minute, 0);
+                        TextViewArrivalDate.Text = arrivalDate.ToString("D") + " " + arrivalDate.ToString("t");
+                    });
+                myDateFragment.Show(this.FragmentManager, DatePickerFragment.TAG);
+            }
         }
 
         private void ButtonConfirm_OnClick(object sender, EventArgs eventArgs)
@@ -424,6 +440,16 @@ namespace Voyage
 
                 this.RunOnUiThread(() =>
                 {
+                    // The button of the action just done is hidden, as DisplayTripLeg does for a
+                    // leg loaded with that status.
+                    if (action == "Confirm")
+                    {
+                        TripSegmentButtonConfirm.Visibility = ViewStates.Invisible;
+                    }
+                    else if (action == "Arrive")
+                    {
+                        TripSegmentButtonArrive.Visibility = ViewStates.Invisible;
+                    }
                     Toast.MakeText(this, actionDescription + " successful", ToastLength.Short).Show();
                 });
             }

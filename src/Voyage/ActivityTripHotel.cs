@@ -239,10 +239,13 @@ namespace Voyage
 
 		private void TextViewActivityLocation_Focus(object sender, EventArgs eventArgs)
 		{
-            Intent intent = new Intent(Android.App.Application.Context, typeof(ActivityLocationsLookup));
-			intent.PutExtra("Direction", "Start");
-            intent.PutExtra("LocationType", "Hotel");
-			StartActivityForResult(intent, 0);
+			if (((TextView)sender).HasFocus)
+			{
+				Intent intent = new Intent(Android.App.Application.Context, typeof(ActivityLocationsLookup));
+				intent.PutExtra("Direction", "Start");
+				intent.PutExtra("LocationType", "Hotel");
+				StartActivityForResult(intent, 0);
+			}
         }
 
 		#endregion
@@ -273,21 +276,23 @@ namespace Voyage
 
 		private void TextViewAccommodationCheckInDate_Focus(object sender, EventArgs eventArgs)
 		{
-			// The focus handler repeats the click handler exactly. One tap that both focuses and
-			// clicks the view can open the pickers twice.
-			com.welvelor.TimePickerFragment timePickerFragment = com.welvelor.TimePickerFragment.NewInstance(delegate (DateTime time)
+			// The pickers open only when the field gains focus, not when it loses it.
+			if (TextViewAccommodationCheckInDate.HasFocus)
 			{
-                accommodationCheckInDate = new DateTime(accommodationCheckInDate.Year, accommodationCheckInDate.Month, accommodationCheckInDate.Day, time.Hour, time.Minute, 0);
-				TextViewAccommodationCheckInDate.Text = accommodationCheckInDate.ToString("D") + " " + accommodationCheckInDate.ToString("t");
-			});
-			timePickerFragment.Show(FragmentManager, com.welvelor.TimePickerFragment.TAG);
+				com.welvelor.TimePickerFragment timePickerFragment = com.welvelor.TimePickerFragment.NewInstance(delegate (DateTime time)
+				{
+                    accommodationCheckInDate = new DateTime(accommodationCheckInDate.Year, accommodationCheckInDate.Month, accommodationCheckInDate.Day, time.Hour, time.Minute, 0);
+					TextViewAccommodationCheckInDate.Text = accommodationCheckInDate.ToString("D") + " " + accommodationCheckInDate.ToString("t");
+				});
+				timePickerFragment.Show(FragmentManager, com.welvelor.TimePickerFragment.TAG);
 
-			Com.Welvelor.UI.DatePickerFragment datePickerFragment = Com.Welvelor.UI.DatePickerFragment.NewInstance(delegate (DateTime date)
-			{
-                accommodationCheckInDate = new DateTime(date.Year, date.Month, date.Day, accommodationCheckInDate.Hour, accommodationCheckInDate.Minute, 0);
-				TextViewAccommodationCheckInDate.Text = accommodationCheckInDate.ToString("D") + " " + accommodationCheckInDate.ToString("t");
-			});
-			datePickerFragment.Show(FragmentManager, Com.Welvelor.UI.DatePickerFragment.TAG);
+				Com.Welvelor.UI.DatePickerFragment datePickerFragment = Com.Welvelor.UI.DatePickerFragment.NewInstance(delegate (DateTime date)
+				{
+                    accommodationCheckInDate = new DateTime(date.Year, date.Month, date.Day, accommodationCheckInDate.Hour, accommodationCheckInDate.Minute, 0);
+					TextViewAccommodationCheckInDate.Text = accommodationCheckInDate.ToString("D") + " " + accommodationCheckInDate.ToString("t");
+				});
+				datePickerFragment.Show(FragmentManager, Com.Welvelor.UI.DatePickerFragment.TAG);
+			}
 		}
 
 
@@ -312,19 +317,22 @@ namespace Voyage
 
 		private void TextViewAccommodationCheckOutDate_Focus(object sender, EventArgs eventArgs)
 		{
-			com.welvelor.TimePickerFragment timePickerFragment = com.welvelor.TimePickerFragment.NewInstance(delegate (DateTime time)
+			if (TextViewAccommodationCheckOutDate.HasFocus)
 			{
-				accommodationCheckOutDate = new DateTime(accommodationCheckOutDate.Year, accommodationCheckOutDate.Month, accommodationCheckOutDate.Day, time.Hour, time.Minute, 0);
-				TextViewAccommodationCheckOutDate.Text = accommodationCheckOutDate.ToString("D") + " " + accommodationCheckOutDate.ToString("t");
-			});
-			timePickerFragment.Show(FragmentManager, com.welvelor.TimePickerFragment.TAG);
+				com.welvelor.TimePickerFragment timePickerFragment = com.welvelor.TimePickerFragment.NewInstance(delegate (DateTime time)
+				{
+					accommodationCheckOutDate = new DateTime(accommodationCheckOutDate.Year, accommodationCheckOutDate.Month, accommodationCheckOutDate.Day, time.Hour, time.Minute, 0);
+					TextViewAccommodationCheckOutDate.Text = accommodationCheckOutDate.ToString("D") + " " + accommodationCheckOutDate.ToString("t");
+				});
+				timePickerFragment.Show(FragmentManager, com.welvelor.TimePickerFragment.TAG);
 
-			Com.Welvelor.UI.DatePickerFragment datePickerFragment = Com.Welvelor.UI.DatePickerFragment.NewInstance(delegate (DateTime date)
-			{
-				accommodationCheckOutDate = new DateTime(date.Year, date.Month, date.Day, accommodationCheckOutDate.Hour, accommodationCheckOutDate.Minute, 0);
-				TextViewAccommodationCheckOutDate.Text = accommodationCheckOutDate.ToString("D") + " " + accommodationCheckOutDate.ToString("t");
-			});
-			datePickerFragment.Show(FragmentManager, Com.Welvelor.UI.DatePickerFragment.TAG);
+				Com.Welvelor.UI.DatePickerFragment datePickerFragment = Com.Welvelor.UI.DatePickerFragment.NewInstance(delegate (DateTime date)
+				{
+					accommodationCheckOutDate = new DateTime(date.Year, date.Month, date.Day, accommodationCheckOutDate.Hour, accommodationCheckOutDate.Minute, 0);
+					TextViewAccommodationCheckOutDate.Text = accommodationCheckOutDate.ToString("D") + " " + accommodationCheckOutDate.ToString("t");
+				});
+				datePickerFragment.Show(FragmentManager, Com.Welvelor.UI.DatePickerFragment.TAG);
+			}
 		}
 
 		#endregion
@@ -429,9 +437,14 @@ namespace Voyage
                 // Save
                 case Resource.Id.action_save:
                     {
+                        // The hotel's time zone turns the stay's times into UTC, so without a
+                        // location the screen stays open with a toast.
+                        if (accommodationLocation == null)
+                        {
+                            Toast.MakeText(this, "Hotel location is missing. Please select a hotel", ToastLength.Short).Show();
+                            break;
+                        }
                         // The result is set before saving so the caller gets Ok once Finish runs.
-                        // SaveTripHotel throws when no location has been chosen, and then Finish
-                        // is not reached.
                         SetResult(Android.App.Result.Ok, intent);
 
 						SaveTripHotel();

@@ -269,8 +269,10 @@ namespace Voyage {
         /// Processes a request to display the travel types lookup
         /// </summary>
         private void TravelTypeSelect_Focus(object sender, EventArgs eventArgs) {
-            var activity = new Intent(Android.App.Application.Context, typeof(ActivityTravelTypes));
-            StartActivityForResult(activity, 0);
+            if (textViewtTravelType.HasFocus) {
+                var activity = new Intent(Android.App.Application.Context, typeof(ActivityTravelTypes));
+                StartActivityForResult(activity, 0);
+            }
         }
 
         /// <summary>
@@ -301,16 +303,18 @@ namespace Voyage {
         /// Processes a request to display the departure location lookup
         /// </summary>
         private void DepartureLocationSelect_Focus(object sender, EventArgs eventArgs) {
-            var activity = new Intent(Android.App.Application.Context, typeof(ActivityLocationsLookup));
-            activity.PutExtra("Direction", "Start");
+            if (TextViewDepartureLocation.HasFocus) {
+                var activity = new Intent(Android.App.Application.Context, typeof(ActivityLocationsLookup));
+                activity.PutExtra("Direction", "Start");
 
-            if (travelType?.TravelTypeName == "Commercial Flight" || travelType?.TravelTypeName == "Charter Flight" || travelType?.TravelTypeName == "Private Jet") {
-                activity.PutExtra("LocationType", "Airport");
-            } else if (travelType?.TravelTypeName == "Train") {
-                activity.PutExtra("LocationType", "Train Station");
+                if (travelType?.TravelTypeName == "Commercial Flight" || travelType?.TravelTypeName == "Charter Flight" || travelType?.TravelTypeName == "Private Jet") {
+                    activity.PutExtra("LocationType", "Airport");
+                } else if (travelType?.TravelTypeName == "Train") {
+                    activity.PutExtra("LocationType", "Train Station");
+                }
+
+                StartActivityForResult(activity, 0);
             }
-
-            StartActivityForResult(activity, 0);
         }
 
         /// <summary>
@@ -353,28 +357,31 @@ namespace Voyage {
         /// </summary>
         private void DepartureDateSelect_Focus(object sender, EventArgs eventArgs)
         {
-            void handleTimeDialog(DateTime time)
+            if (TextViewDepartureDate.HasFocus)
             {
-                var current = departureDate ?? DateTime.Today;
-                departureDate = new DateTime(current.Year, current.Month, current.Day, time.Hour, time.Minute, 00);
-                TextViewDepartureDate.Text = departureDate.Value.ToString("D") + " " + departureDate.Value.ToString("t");
+                void handleTimeDialog(DateTime time)
+                {
+                    var current = departureDate ?? DateTime.Today;
+                    departureDate = new DateTime(current.Year, current.Month, current.Day, time.Hour, time.Minute, 00);
+                    TextViewDepartureDate.Text = departureDate.Value.ToString("D") + " " + departureDate.Value.ToString("t");
+                }
+
+                var fragment = TimePickerFragment.NewInstance(handleTimeDialog);
+
+                fragment.Show(FragmentManager, TimePickerFragment.TAG);
+
+                void handleDateDialog(DateTime date)
+                {
+                    var current = departureDate ?? DateTime.Today;
+                    departureDate = new DateTime(date.Year, date.Month, date.Day, current.Hour, current.Minute, 0);
+
+                    TextViewDepartureDate.Text = departureDate.Value.ToString("D") + " " + departureDate.Value.ToString("t");
+                }
+
+                var fragmentdate = DatePickerFragment.NewInstance(handleDateDialog);
+
+                fragmentdate.Show(FragmentManager, DatePickerFragment.TAG);
             }
-
-            var fragment = TimePickerFragment.NewInstance(handleTimeDialog);
-
-            fragment.Show(FragmentManager, TimePickerFragment.TAG);
-
-            void handleDateDialog(DateTime date)
-            {
-                var current = departureDate ?? DateTime.Today;
-                departureDate = new DateTime(date.Year, date.Month, date.Day, current.Hour, current.Minute, 0);
-
-                TextViewDepartureDate.Text = departureDate.Value.ToString("D") + " " + departureDate.Value.ToString("t");
-            }
-
-            var fragmentdate = DatePickerFragment.NewInstance(handleDateDialog);
-
-            fragmentdate.Show(FragmentManager, DatePickerFragment.TAG);
         }
 
         /// <summary>
@@ -401,18 +408,20 @@ namespace Voyage {
         /// Processes a request to display the arrival location lookup
         /// </summary>
         private void ArrivalLocationSelect_Focus(object sender, EventArgs eventArgs) {
-            var activity = new Intent(Android.App.Application.Context, typeof(ActivityLocationsLookup));
-            activity.PutExtra("Direction", "End");
+            if (TextViewArrivalLocation.HasFocus) {
+                var activity = new Intent(Android.App.Application.Context, typeof(ActivityLocationsLookup));
+                activity.PutExtra("Direction", "End");
 
-            if (travelType?.TravelTypeName == "Commercial Flight" || travelType?.TravelTypeName == "Charter Flight" || travelType?.TravelTypeName == "Private Jet") {
-                activity.PutExtra("Direction", "End");
-                activity.PutExtra("LocationType", "Airport");
-            } else if (travelType?.TravelTypeName == "Train") {
-                activity.PutExtra("Direction", "End");
-                activity.PutExtra("LocationType", "Train Station");
+                if (travelType?.TravelTypeName == "Commercial Flight" || travelType?.TravelTypeName == "Charter Flight" || travelType?.TravelTypeName == "Private Jet") {
+                    activity.PutExtra("Direction", "End");
+                    activity.PutExtra("LocationType", "Airport");
+                } else if (travelType?.TravelTypeName == "Train") {
+                    activity.PutExtra("Direction", "End");
+                    activity.PutExtra("LocationType", "Train Station");
+                }
+
+                StartActivityForResult(activity, 0);
             }
-
-            StartActivityForResult(activity, 0);
         }
 
         /// <summary>
@@ -449,28 +458,30 @@ namespace Voyage {
         /// Processes a request to display the arrival date and time chooser
         /// </summary>
         private void ArrivalDateSelect_Focus(object sender, EventArgs eventArgs) {
-            void handleTimeDialog(DateTime time)
-            {
-                var current = arrivalDate ?? DateTime.Today;
-                arrivalDate = new DateTime(current.Year, current.Month, current.Day, time.Hour, time.Minute, 00);
-                TextViewArrivalDate.Text = arrivalDate.Value.ToString("D") + " " + arrivalDate.Value.ToString("t");
+            if (TextViewArrivalDate.HasFocus) {
+                void handleTimeDialog(DateTime time)
+                {
+                    var current = arrivalDate ?? DateTime.Today;
+                    arrivalDate = new DateTime(current.Year, current.Month, current.Day, time.Hour, time.Minute, 00);
+                    TextViewArrivalDate.Text = arrivalDate.Value.ToString("D") + " " + arrivalDate.Value.ToString("t");
+                }
+
+                var fragment = TimePickerFragment.NewInstance(handleTimeDialog);
+
+                fragment.Show(FragmentManager, TimePickerFragment.TAG);
+
+                void handleDateDialog(DateTime date)
+                {
+                    var current = arrivalDate ?? DateTime.Today;
+                    arrivalDate = new DateTime(date.Year, date.Month, date.Day, current.Hour, current.Minute, 0);
+
+                    TextViewArrivalDate.Text = arrivalDate.Value.ToString("D") + " " + arrivalDate.Value.ToString("t");
+                }
+
+                var fragmentdate = DatePickerFragment.NewInstance(handleDateDialog);
+
+                fragmentdate.Show(FragmentManager, DatePickerFragment.TAG);
             }
-
-            var fragment = TimePickerFragment.NewInstance(handleTimeDialog);
-
-            fragment.Show(FragmentManager, TimePickerFragment.TAG);
-
-            void handleDateDialog(DateTime date)
-            {
-                var current = arrivalDate ?? DateTime.Today;
-                arrivalDate = new DateTime(date.Year, date.Month, date.Day, current.Hour, current.Minute, 0);
-
-                TextViewArrivalDate.Text = arrivalDate.Value.ToString("D") + " " + arrivalDate.Value.ToString("t");
-            }
-
-            var fragmentdate = DatePickerFragment.NewInstance(handleDateDialog);
-
-            fragmentdate.Show(FragmentManager, DatePickerFragment.TAG);
         }
 
         /// <summary>
@@ -500,7 +511,13 @@ namespace Voyage {
                 // are not part of this action.
                 TripLegProcessor.ProcessAction(tripLeg, action);
 
-                RunOnUiThread(() => { Toast.MakeText(this, actionDescription + " successful", ToastLength.Short).Show(); });
+                RunOnUiThread(() => {
+                    // The button of the action just done is hidden, as DisplayTripLeg does for a
+                    // leg loaded with that status.
+                    if (action == "Confirm") TripSegmentButtonConfirm.Visibility = ViewStates.Invisible;
+                    else if (action == "Arrive") TripSegmentButtonArrive.Visibility = ViewStates.Invisible;
+                    Toast.MakeText(this, actionDescription + " successful", ToastLength.Short).Show();
+                });
             } catch (Exception) {
                 RunOnUiThread(() => { Toast.MakeText(this, actionDescription + " failed. Please try again later.", ToastLength.Short).Show(); });
             }

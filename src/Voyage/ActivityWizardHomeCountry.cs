@@ -54,9 +54,12 @@ namespace Voyage
         }
         private void TextViewHomeCountry_Focus(object sender, EventArgs eventArgs)
         {
-            // Runs on every focus change, whether the field gains or loses focus.
-            Intent intent = new Intent(Application.Context, typeof(ActivityCountry));
-            StartActivityForResult(intent, 0);
+            // Opens the picker only when the field gains focus, not when it loses it.
+            if (TextViewHomeCountry.HasFocus)
+            {
+                Intent intent = new Intent(Application.Context, typeof(ActivityCountry));
+                StartActivityForResult(intent, 0);
+            }
         }
 
         public override bool OnCreateOptionsMenu(IMenu menu)

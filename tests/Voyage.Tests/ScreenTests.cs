@@ -41,6 +41,13 @@ namespace Voyage.Tests
 
             Assert.IsType<ActivityFlight>(Driver.Top);
             Assert.Contains("textEditFlightAirline (TextView): (BA)British Airways", Driver.Screen());
+
+            // The picker opens when the field gains focus, not when the focus moves on.
+            Driver.Focus("textEditFlightAirline");
+            Assert.IsType<ActivityAirline>(Driver.Top);
+            Driver.Back();
+            Driver.Focus("textEditFlightNumber");
+            Assert.IsType<ActivityFlight>(Driver.Top);
         }
     }
 }

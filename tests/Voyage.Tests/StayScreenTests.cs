@@ -94,6 +94,32 @@ namespace Voyage.Tests
             Assert.Empty(OrmTripVehicle.GetAll(trip.TripGUID));
         }
 
+        [Fact]
+        public void SavingBeforeTheLocationIsChosenStaysWithAToast()
+        {
+            Driver.Tap("buttonNewActivity");
+            Driver.Menu("save");
+            Assert.Contains("toast: Activity location is missing", Driver.Screen());
+            Assert.IsType<ActivityTripActivity>(Driver.Top);
+            Driver.Back();
+
+            Driver.Menu("menuTripAddSegment");
+            Driver.Tap("buttonNewCarRental");
+            Pick("textview_trip_pickup_location", "Heathrow Car");
+            Driver.Menu("menu_trip_car_rental_save");
+            Assert.Contains("toast: Pick up or drop off location is missing", Driver.Screen());
+            Assert.IsType<ActivityTripCarRental>(Driver.Top);
+            Driver.Back();
+
+            Driver.Menu("menuTripAddSegment");
+            Driver.Tap("buttonNewHotel");
+            Driver.Menu("action_save");
+            Assert.Contains("toast: Hotel location is missing", Driver.Screen());
+            Assert.IsType<ActivityTripHotel>(Driver.Top);
+            Assert.Empty(OrmTripActivity.GetAll(trip.TripGUID));
+            Assert.Empty(OrmTripVehicle.GetAll(trip.TripGUID));
+        }
+
         /// <summary>
         /// Adds the dinner on the activity screen and uploads it; the trip screen is left on top.
         /// </summary>

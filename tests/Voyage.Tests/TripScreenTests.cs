@@ -62,6 +62,21 @@ namespace Voyage.Tests
         }
 
         [Fact]
+        public void ALegWithoutAnArrivalShowsTheErrorWhenTheItineraryIsShownAgain()
+        {
+            (Trip trip, TripLeg leg) = NightTrain();
+            Driver.Start(typeof(ActivityTrip), "GUID=" + trip.TripGUID);
+            leg.ArrivalDate = null;
+            OrmTripLeg.Save(leg);
+
+            Driver.Menu("menuTripAddSegment");
+            Driver.Back();
+
+            Assert.Contains("dialog: Error", Driver.Screen());
+            Assert.IsType<ActivityTrip>(Driver.Top);
+        }
+
+        [Fact]
         public void DeleteOfflineKeepsTheTripThenOnlineDeletesItAndCloses()
         {
             (Trip trip, _) = NightTrain();
