@@ -49,9 +49,8 @@ namespace Voyage
             if (view == null) // no view to re-use, create new
                 view = context.LayoutInflater.Inflate(Resource.Layout.layout_airline_item, null);
 
-            // The raw resource number must match the TextView in layout_airline_item; the row
-            // reads like "(BA) British Airways".
-            view.FindViewById<TextView>(2131165185).Text = "(" + item.IATACode + ") " + item.Name;
+            // The row reads like "(BA) British Airways".
+            view.FindViewById<TextView>(Resource.Id.airlineItemText).Text = "(" + item.IATACode + ") " + item.Name;
 
             return view;
         }
@@ -81,8 +80,8 @@ namespace Voyage
                 if (_adapter._originalData == null)
                     _adapter._originalData = _adapter._items;
 
-                // With no constraint the results carry no Values; PublishResults then reads null.
-                if (constraint == null) return returnObj;
+                // No constraint filters as the empty text does, so every airline is kept.
+                if (constraint == null) constraint = new Java.Lang.String("");
 
                 if (_adapter._originalData != null && _adapter._originalData.Any())
                 {
@@ -115,7 +114,7 @@ namespace Voyage
                 _adapter.NotifyDataSetChanged();
 
                 // Don't do this and see GREF counts rising
-                constraint.Dispose();
+                constraint?.Dispose();
                 results.Dispose();
             }
         }

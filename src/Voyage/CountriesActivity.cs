@@ -89,8 +89,9 @@ namespace Voyage
                 if (_adapter._originalData == null)
                     _adapter._originalData = _adapter._items;
 
+                // No constraint filters as the empty text does, so every country is kept.
                 if (constraint == null)
-                    return returnObj;
+                    constraint = new Java.Lang.String("");
 
                 if (_adapter._originalData != null && _adapter._originalData.Any())
                     // Compare constraint to all names lowercased. 
@@ -118,7 +119,7 @@ namespace Voyage
                 _adapter.NotifyDataSetChanged();
 
                 // Don't do this and see GREF counts rising
-                constraint.Dispose();
+                constraint?.Dispose();
                 results.Dispose();
             }
         }

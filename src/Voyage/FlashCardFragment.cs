@@ -53,7 +53,7 @@ namespace Voyage
             output = output.Replace("</ul>", "");
             output = output.Replace("<li>", "");
             output = output.Replace("</li>", "\r\n\r\n");
-            output = output.Replace("<span lang=\"EN - US\">\"", "");
+            output = output.Replace("<span lang=\"EN - US\">", "");
             output = output.Replace("</span>", "");
 
             return output;

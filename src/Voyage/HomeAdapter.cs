@@ -24,6 +24,8 @@ namespace Voyage
         private Button buttonActionDeviate;
         private Com.WelveLor.DataHolder dataHolder;
         private MainActivity activity;
+        // The item each row view shows now, so the buttons of a reused view act on it.
+        private Dictionary<View, object> rowItems = new Dictionary<View, object>();
 
         public HomeAdapter(Activity context, List<object> items)
         {
@@ -57,6 +59,7 @@ namespace Voyage
             if (view == null) // no view to re-use, create new
                 view = context.LayoutInflater.Inflate(Resource.Layout.layout_home_list_item, null);
 
+            rowItems[view] = item;
             // These fields point at the row being drawn now, so the Display methods must run right
             // after they are set in GetView.
             imageIcon = view.FindViewById<ImageView>(Resource.Id.image);
@@ -64,14 +67,14 @@ namespace Voyage
             textViewBody = view.FindViewById<TextView>(Resource.Id.body);
             textViewBody2 = view.FindViewById<TextView>(Resource.Id.body2);
             buttonAction = view.FindViewById<Button>(Resource.Id.ButtonAction);
-            // A listener is attached only once per view; the lambda captures the item of the first
-            // row that created the view, so a reused view keeps acting on that item.
+            // A listener is attached only once per view; it acts on the item the view shows when
+            // tapped.
             if (!buttonAction.HasOnClickListeners)
             {
                 buttonAction.Click += (sender, e) => {
-                    if (item is com.welvelor.UI.Trip.SegmentPart)
+                    if (rowItems[view] is com.welvelor.UI.Trip.SegmentPart)
                     {
-                        PerformAction((com.welvelor.UI.Trip.SegmentPart)item);
+                        PerformAction((com.welvelor.UI.Trip.SegmentPart)rowItems[view]);
                     }
                 };
             }
@@ -79,9 +82,9 @@ namespace Voyage
             if (!buttonActionDeviate.HasOnClickListeners)
             {
                 buttonActionDeviate.Click += (sender, e) => {
-                    if (item is com.welvelor.UI.Trip.SegmentPart)
+                    if (rowItems[view] is com.welvelor.UI.Trip.SegmentPart)
                     {
-                        PerformDeviate((com.welvelor.UI.Trip.SegmentPart)item);
+                        PerformDeviate((com.welvelor.UI.Trip.SegmentPart)rowItems[view]);
                     }
                 };
             }
@@ -220,6 +223,10 @@ namespace Voyage
             var tripLeg = (com.welvelor.data.TripLeg)sp.TripSegement;
             int tripSegmentImage = this.GetTripSegmentImage(sp, tripLeg);
             imageIcon.SetImageResource(tripSegmentImage);
+            // Both buttons start hidden, as for the other segments, so a reused view shows only
+            // what this leg's branch below makes visible.
+            buttonAction.Visibility = ViewStates.Invisible;
+            buttonActionDeviate.Visibility = ViewStates.Invisible;
 
             if (sp.SegmentType == "Start")
             {
@@ -269,8 +276,6 @@ namespace Voyage
                         else
                         {
                             buttonAction.Visibility = ViewStates.Invisible;
-                            // When not hidden here, the deviate button keeps whatever state the
-                            // reused view last had.
                             if (tripLeg.ConfirmedStatus == "Deviation")
                             {
                                 buttonActionDeviate.Visibility = ViewStates.Invisible;
@@ -476,11 +481,11 @@ namespace Voyage
         {
             int selectedTripSegmentImage = -1;
             var travelType = com.welvelor.data.OrmTravelType.Get(tripLeg.TravelTypeID);
-            // A missing travel type or id 0 gets a fixed raw drawable number; names are matched
-            // exactly, case included.
+            // A missing travel type or id 0 gets the transport picture; names are matched exactly,
+            // case included.
             if (travelType == null || travelType.TravelTypeID == 0)
             {
-                selectedTripSegmentImage = 2131099879;
+                selectedTripSegmentImage = Resource.Drawable.transport;
             }
             else if (travelType.TravelTypeName == "Commercial Flight" || travelType.TravelTypeName == "Private Jet" || travelType.TravelTypeName == "Charter Flight")
             {
@@ -515,9 +520,8 @@ namespace Voyage
             }
             else
             {
-                // Unlisted travel types fall back to another raw drawable number, which must track
-                // the generated resources.
-                selectedTripSegmentImage = 2131099858;
+                // Unlisted travel types fall back to the shared ride picture.
+                selectedTripSegmentImage = Resource.Drawable.shared_ride;
             }
             return selectedTripSegmentImage;
         }

@@ -50,9 +50,7 @@ namespace Voyage
             if (view == null) // no view to re-use, create new
                 view = context.LayoutInflater.Inflate(Resource.Layout.layout_spinner_item, null);
 
-            // The id is a raw generated resource number, so it must match the TextView in
-            // layout_spinner_item after every resource rebuild.
-            view.FindViewById<TextView>(2131165317).Text = item.TravelTypeName;
+            view.FindViewById<TextView>(Resource.Id.spinnerItemText).Text = item.TravelTypeName;
 
             return view;
         }
@@ -82,9 +80,8 @@ namespace Voyage
                 if (_adapter._originalData == null)
                     _adapter._originalData = _adapter._items;
 
-                // With no constraint the results carry no Values; PublishResults then reads null
-                // through the using block.
-                if (constraint == null) return returnObj;
+                // No constraint filters as the empty text does, so every travel type is kept.
+                if (constraint == null) constraint = new Java.Lang.String("");
 
                 // An empty full list yields an empty result, which publishes as zero rows.
                 if (_adapter._originalData != null && _adapter._originalData.Any())
@@ -123,7 +120,7 @@ namespace Voyage
                 _adapter.NotifyDataSetChanged();
 
                 // Don't do this and see GREF counts rising
-                constraint.Dispose();
+                constraint?.Dispose();
                 results.Dispose();
             }
         }

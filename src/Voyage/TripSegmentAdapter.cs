@@ -242,6 +242,7 @@ namespace Voyage
             }
             else
             {
+                segmentTypeLabel.Text = "";
                 segmentLabel.Text = "Location not found";
                 segmentLocality.Text = "";
             }
@@ -279,6 +280,7 @@ namespace Voyage
             }
             else
             {
+                segmentTypeLabel.Text = "";
                 segmentLabel.Text = "Location not found";
                 segmentLocality.Text = "";
             }
@@ -315,6 +317,7 @@ namespace Voyage
             }
             else
             {
+                segmentTypeLabel.Text = "";
                 segmentLabel.Text = "Location not found";
                 segmentLocality.Text = "";
             }
@@ -351,6 +354,7 @@ namespace Voyage
             }
             else
             {
+                segmentTypeLabel.Text = "";
                 segmentLabel.Text = "Location not found";
                 segmentLocality.Text = "";
             }

@@ -1,5 +1,10 @@
 // The launcher, home, setup wizard and new-location screens, worked through the device stand-in against the
 // travel service stand-in.
+using System.Linq;
+using System.Reflection;
+using Android.Views;
+using Android.Widget;
+using com.welvelor.UI.Trip;
 using TravelService;
 
 namespace Voyage.Tests
@@ -63,6 +68,44 @@ namespace Voyage.Tests
             Assert.Contains("toast: Departure confirmation successful", SettleUntil("successful"));
             Assert.Equal("Confirmed", OrmTripLeg.Get(leg.TripLegGUID).ConfirmedStatus);
             Assert.DoesNotContain("ButtonAction (Button)", Driver.Screen());
+        }
+
+        [Fact]
+        public void AReusedHomeRowActsOnItsOwnLegAndDeviateRecordsADeviation()
+        {
+            Registered();
+            PreLoader.PreLoad();
+            TravellerProcessor.FetchTravellerSettingsAsync();
+            Trip trip = new Trip { TripName = "Paris" };
+            OrmTrip.Save(trip);
+            int heathrow = LocationProcessor.FetchSummaryLocationAsync("Heathrow", "Airport")[0].LocationID;
+            LocationProcessor.FetchLocationAsync(heathrow);
+            TripLeg Departing(int hours)
+            {
+                DateTime departure = DateTime.UtcNow.AddHours(hours);
+                TripLeg leg = new TripLeg { TripGUID = trip.TripGUID, TravelTypeID = 1, DepartureLocationID = heathrow, ArrivalLocationID = heathrow,
+                    DepartureDate = departure, DepartureDateUTC = departure, ArrivalDate = departure.AddHours(2), ArrivalDateUTC = departure.AddHours(2) };
+                OrmTripLeg.Save(leg);
+                return leg;
+            }
+            TripLeg first = Departing(2), second = Departing(3), later = Departing(10);
+            TripProcessor.SyncUploadTrips();
+            TripLegProcessor.SyncUploadTripLegs();
+            Driver.Start(typeof(MainActivity));
+            ListView list = Driver.Top.FindViewById<ListView>(Resource.Id.homeListView);
+            HomeAdapter adapter = (HomeAdapter)list.Adapter;
+            int Departure(TripLeg leg) => Enumerable.Range(0, adapter.Count)
+                .First(i => adapter[i] is SegmentPart part && ((TripLeg)part.TripSegement).TripLegGUID == leg.TripLegGUID && part.SegmentType == "Start");
+
+            // A list reuses a row's view for another row, as Android does when it scrolls.
+            View row = adapter.GetView(Departure(first), null, list);
+            adapter.GetView(Departure(later), row, list);
+            Assert.Equal(ViewStates.Invisible, row.FindViewById(Resource.Id.ButtonActionDeviate).Visibility);
+            adapter.GetView(Departure(second), row, list);
+            typeof(View).GetMethod("PerformClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(row.FindViewById(Resource.Id.ButtonActionDeviate), null);
+
+            Assert.Contains("toast: Deviation successful", SettleUntil("successful"));
+            Assert.Equal(("Deviation", "N/A"), (OrmTripLeg.Get(second.TripLegGUID).ConfirmedStatus, OrmTripLeg.Get(first.TripLegGUID).ConfirmedStatus));
         }
 
         [Fact]
