@@ -67,15 +67,9 @@ namespace Voyage
         }
         private void DateSelect_Focus(object sender, EventArgs eventArgs)
         {
-            // Opens the picker only when the field gains focus, not when it loses it.
             if (textEditFlightDate.HasFocus)
             {
-                DatePickerFragment frag = DatePickerFragment.NewInstance(delegate (DateTime date)
-                {
-                    flightDate = new DateTime(date.Year, date.Month, date.Day);
-                    textEditFlightDate.Text = date.ToLongDateString();
-                });
-                frag.Show(FragmentManager, DatePickerFragment.TAG);
+                DateSelect_OnClick(sender, eventArgs);
             }
         }
 
@@ -90,7 +84,7 @@ namespace Voyage
         {
             if (textEditFlightAirline.HasFocus)
             {
-                StartActivityForResult(new Intent(Application.Context, typeof(ActivityAirline)), 0);
+                AirlineSelect_OnClick(sender, eventArgs);
             }
         }
 

@@ -149,9 +149,7 @@ namespace Voyage
         {
             if (TextViewActivityLocation.HasFocus)
             {
-                var intent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
-                intent.PutExtra("Direction", "Start");
-                StartActivityForResult(intent, 0);
+                TextViewActivityLocation_OnClick(sender, eventArgs);
             }
         }
 
@@ -183,19 +181,7 @@ namespace Voyage
         {
             if (TextViewActivityStartDate.HasFocus)
             {
-                var timePickerFragment = TimePickerFragment.NewInstance(delegate (DateTime time)
-                {
-                    activityStartDate = new DateTime(activityStartDate.Year, activityStartDate.Month, activityStartDate.Day, time.Hour, time.Minute, 0);
-                    TextViewActivityStartDate.Text = activityStartDate.ToString("D") + " " + activityStartDate.ToString("t");
-                });
-                timePickerFragment.Show(this.FragmentManager, TimePickerFragment.TAG);
-
-                var datepickerFragment = DatePickerFragment.NewInstance(delegate (DateTime date)
-                {
-                    activityStartDate = new DateTime(date.Year, date.Month, date.Day, activityStartDate.Hour, activityStartDate.Minute, 0);
-                    TextViewActivityStartDate.Text = activityStartDate.ToString("D") + " " + activityStartDate.ToString("t");
-                });
-                datepickerFragment.Show(this.FragmentManager, DatePickerFragment.TAG);
+                TextViewActivityStartDate_OnClick(sender, eventArgs);
             }
         }
 
@@ -222,19 +208,7 @@ namespace Voyage
         {
             if (TextViewActivityEndDate.HasFocus)
             {
-                var timePickerFragment = TimePickerFragment.NewInstance(delegate (DateTime time)
-                {
-                    activityEndDate = new DateTime(activityEndDate.Year, activityEndDate.Month, activityEndDate.Day, time.Hour, time.Minute, 0);
-                    TextViewActivityEndDate.Text = activityEndDate.ToString("D") + " " + activityEndDate.ToString("t");
-                });
-                timePickerFragment.Show(this.FragmentManager, TimePickerFragment.TAG);
-
-                var datepickerFragment = DatePickerFragment.NewInstance(delegate (DateTime date)
-                {
-                    activityEndDate = new DateTime(date.Year, date.Month, date.Day, activityEndDate.Hour, activityEndDate.Minute, 0);
-                    TextViewActivityEndDate.Text = activityEndDate.ToString("D") + " " + activityEndDate.ToString("t");
-                });
-                datepickerFragment.Show(this.FragmentManager, DatePickerFragment.TAG);
+                TextViewActivityEndDate_OnClick(sender, eventArgs);
             }
         }
 

@@ -206,10 +206,7 @@ namespace Voyage
         {
             if (TextViewPickUpLocation.HasFocus)
             {
-                Intent intent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
-                intent.PutExtra("Direction", "Start");
-                intent.PutExtra("LocationType", "Car Rental");
-                StartActivityForResult(intent, 0);
+                PickUpLocationSelect_OnClick(sender, eventArgs);
             }
         }
 
@@ -244,21 +241,7 @@ namespace Voyage
         {
             if (TextViewPickUpDate.HasFocus)
             {
-                TimePickerFragment timeDialog = TimePickerFragment.NewInstance(time =>
-                {
-                    pickUpDate = new DateTime(pickUpDate.Year, pickUpDate.Month, pickUpDate.Day, time.Hour, time.Minute, 0);
-                    TextViewPickUpDate.Text = pickUpDate.ToString("D") + " " + pickUpDate.ToString("t");
-                });
-
-                timeDialog.Show(FragmentManager, TimePickerFragment.TAG);
-
-                DatePickerFragment dateDialog = DatePickerFragment.NewInstance(date =>
-                {
-                    pickUpDate = new DateTime(date.Year, date.Month, date.Day, pickUpDate.Hour, pickUpDate.Minute, 0);
-                    TextViewPickUpDate.Text = pickUpDate.ToString("D") + " " + pickUpDate.ToString("t");
-                });
-
-                dateDialog.Show(FragmentManager, DatePickerFragment.TAG);
+                PickUpDateSelect_OnClick(sender, eventArgs);
             }
         }
         #endregion
@@ -275,10 +258,7 @@ namespace Voyage
         {
             if (TextViewDropOffLocation.HasFocus)
             {
-                Intent intent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
-                intent.PutExtra("Direction", "End");
-                intent.PutExtra("LocationType", "Car Rental");
-                StartActivityForResult(intent, 0);
+                DropOffLocationSelect_OnClick(sender, eventArgs);
             }
         }
 
@@ -305,21 +285,7 @@ namespace Voyage
         {
             if (TextViewDropOffDate.HasFocus)
             {
-                TimePickerFragment timeDialog = TimePickerFragment.NewInstance(time =>
-                {
-                    dropOffDate = new DateTime(dropOffDate.Year, dropOffDate.Month, dropOffDate.Day, time.Hour, time.Minute, 0);
-                    TextViewDropOffDate.Text = dropOffDate.ToString("D") + " " + dropOffDate.ToString("t");
-                });
-
-                timeDialog.Show(FragmentManager, TimePickerFragment.TAG);
-
-                DatePickerFragment dateDialog = DatePickerFragment.NewInstance(date =>
-                {
-                    dropOffDate = new DateTime(date.Year, date.Month, date.Day, dropOffDate.Hour, dropOffDate.Minute, 0);
-                    TextViewDropOffDate.Text = dropOffDate.ToString("D") + " " + dropOffDate.ToString("t");
-                });
-
-                dateDialog.Show(FragmentManager, DatePickerFragment.TAG);
+                DropOffDateSelect_OnClick(sender, eventArgs);
             }
         }
         #endregion

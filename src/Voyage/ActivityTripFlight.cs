@@ -269,8 +269,7 @@ namespace Voyage
         {
             if (TextViewAirline.HasFocus)
             {
-                var activityIntent = new Intent(Application.Context, typeof(ActivityAirline));
-                this.StartActivityForResult(activityIntent, 0);
+                AirlineSelect_OnClick(sender, eventArgs);
             }
         }
 
@@ -288,10 +287,7 @@ namespace Voyage
         {
             if (TextViewDepartureLocation.HasFocus)
             {
-                var activityIntent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
-                activityIntent.PutExtra("Direction", "Start");
-                activityIntent.PutExtra("LocationType", "Airport");
-                this.StartActivityForResult(activityIntent, 0);
+                DepartureLocationSelect_OnClick(sender, eventArgs);
             }
         }
 
@@ -327,22 +323,7 @@ namespace Voyage
         {
             if (TextViewDepartureDate.HasFocus)
             {
-                com.welvelor.TimePickerFragment myTimeFragment = com.welvelor.TimePickerFragment.NewInstance(
-                    delegate (DateTime time)
-                    {
-                        departureDate = new DateTime(departureDate.Year, departureDate.Month, departureDate.Day, time.Hour, time.Minute, 0);
-                        TextViewDepartureDate.Text = departureDate.ToString("D") + " " + departureDate.ToString("t");
-
-                    });
-                myTimeFragment.Show(this.FragmentManager, com.welvelor.TimePickerFragment.TAG);
-
-                DatePickerFragment myDateFragment = Com.Welvelor.UI.DatePickerFragment.NewInstance(
-                    delegate (DateTime date)
-                    {
-                        departureDate = new DateTime(date.Year, date.Month, date.Day, departureDate.Hour, departureDate.Minute, 0);
-                        TextViewDepartureDate.Text = departureDate.ToString("D") + " " + departureDate.ToString("t");
-                    });
-                myDateFragment.Show(this.FragmentManager, DatePickerFragment.TAG);
+                DepartureDateSelect_OnClick(sender, eventArgs);
             }
         }
 
@@ -358,10 +339,7 @@ namespace Voyage
         {
             if (TextViewArrivalLocation.HasFocus)
             {
-                var activityIntent = new Intent(Application.Context, typeof(ActivityLocationsLookup));
-                activityIntent.PutExtra("Direction", "End");
-                activityIntent.PutExtra("LocationType", "Airport");
-                this.StartActivityForResult(activityIntent, 0);
+                ArrivalLocationSelect_OnClick(sender, eventArgs);
             }
         }
 
@@ -391,22 +369,7 @@ namespace Voyage
         {
             if (TextViewArrivalDate.HasFocus)
             {
-                com.welvelor.TimePickerFragment myTimeFragment = com.welvelor.TimePickerFragment.NewInstance(
-                    delegate (DateTime time)
-                    {
-                        arrivalDate = new DateTime(arrivalDate.Year, arrivalDate.Month, arrivalDate.Day, time.Hour, time.Minute, 0);
-                        TextViewArrivalDate.Text = arrivalDate.ToString("D") + " " + arrivalDate.ToString("t");
-
-                    });
-                myTimeFragment.Show(this.FragmentManager, com.welvelor.TimePickerFragment.TAG);
-
-                DatePickerFragment myDateFragment = Com.Welvelor.UI.DatePickerFragment.NewInstance(
-                    delegate (DateTime date)
-                    {
-                        arrivalDate = new DateTime(date.Year, date.Month, date.Day, arrivalDate.Hour, arrivalDate.Minute, 0);
-                        TextViewArrivalDate.Text = arrivalDate.ToString("D") + " " + arrivalDate.ToString("t");
-                    });
-                myDateFragment.Show(this.FragmentManager, DatePickerFragment.TAG);
+                ArrivalDateSelect_OnClick(sender, eventArgs);
             }
         }
 

@@ -241,10 +241,7 @@ namespace Voyage
 		{
 			if (((TextView)sender).HasFocus)
 			{
-				Intent intent = new Intent(Android.App.Application.Context, typeof(ActivityLocationsLookup));
-				intent.PutExtra("Direction", "Start");
-				intent.PutExtra("LocationType", "Hotel");
-				StartActivityForResult(intent, 0);
+				TextViewActivityLocation_OnClick(sender, eventArgs);
 			}
         }
 
@@ -276,22 +273,9 @@ namespace Voyage
 
 		private void TextViewAccommodationCheckInDate_Focus(object sender, EventArgs eventArgs)
 		{
-			// The pickers open only when the field gains focus, not when it loses it.
 			if (TextViewAccommodationCheckInDate.HasFocus)
 			{
-				com.welvelor.TimePickerFragment timePickerFragment = com.welvelor.TimePickerFragment.NewInstance(delegate (DateTime time)
-				{
-                    accommodationCheckInDate = new DateTime(accommodationCheckInDate.Year, accommodationCheckInDate.Month, accommodationCheckInDate.Day, time.Hour, time.Minute, 0);
-					TextViewAccommodationCheckInDate.Text = accommodationCheckInDate.ToString("D") + " " + accommodationCheckInDate.ToString("t");
-				});
-				timePickerFragment.Show(FragmentManager, com.welvelor.TimePickerFragment.TAG);
-
-				Com.Welvelor.UI.DatePickerFragment datePickerFragment = Com.Welvelor.UI.DatePickerFragment.NewInstance(delegate (DateTime date)
-				{
-                    accommodationCheckInDate = new DateTime(date.Year, date.Month, date.Day, accommodationCheckInDate.Hour, accommodationCheckInDate.Minute, 0);
-					TextViewAccommodationCheckInDate.Text = accommodationCheckInDate.ToString("D") + " " + accommodationCheckInDate.ToString("t");
-				});
-				datePickerFragment.Show(FragmentManager, Com.Welvelor.UI.DatePickerFragment.TAG);
+				TextViewAccommodationCheckInDate_OnClick(sender, eventArgs);
 			}
 		}
 
@@ -319,19 +303,7 @@ namespace Voyage
 		{
 			if (TextViewAccommodationCheckOutDate.HasFocus)
 			{
-				com.welvelor.TimePickerFragment timePickerFragment = com.welvelor.TimePickerFragment.NewInstance(delegate (DateTime time)
-				{
-					accommodationCheckOutDate = new DateTime(accommodationCheckOutDate.Year, accommodationCheckOutDate.Month, accommodationCheckOutDate.Day, time.Hour, time.Minute, 0);
-					TextViewAccommodationCheckOutDate.Text = accommodationCheckOutDate.ToString("D") + " " + accommodationCheckOutDate.ToString("t");
-				});
-				timePickerFragment.Show(FragmentManager, com.welvelor.TimePickerFragment.TAG);
-
-				Com.Welvelor.UI.DatePickerFragment datePickerFragment = Com.Welvelor.UI.DatePickerFragment.NewInstance(delegate (DateTime date)
-				{
-					accommodationCheckOutDate = new DateTime(date.Year, date.Month, date.Day, accommodationCheckOutDate.Hour, accommodationCheckOutDate.Minute, 0);
-					TextViewAccommodationCheckOutDate.Text = accommodationCheckOutDate.ToString("D") + " " + accommodationCheckOutDate.ToString("t");
-				});
-				datePickerFragment.Show(FragmentManager, Com.Welvelor.UI.DatePickerFragment.TAG);
+				TextViewAccommodationCheckOutDate_OnClick(sender, eventArgs);
 			}
 		}
 

@@ -270,8 +270,7 @@ namespace Voyage {
         /// </summary>
         private void TravelTypeSelect_Focus(object sender, EventArgs eventArgs) {
             if (textViewtTravelType.HasFocus) {
-                var activity = new Intent(Android.App.Application.Context, typeof(ActivityTravelTypes));
-                StartActivityForResult(activity, 0);
+                TravelTypeSelect_OnClick(sender, eventArgs);
             }
         }
 
@@ -304,16 +303,7 @@ namespace Voyage {
         /// </summary>
         private void DepartureLocationSelect_Focus(object sender, EventArgs eventArgs) {
             if (TextViewDepartureLocation.HasFocus) {
-                var activity = new Intent(Android.App.Application.Context, typeof(ActivityLocationsLookup));
-                activity.PutExtra("Direction", "Start");
-
-                if (travelType?.TravelTypeName == "Commercial Flight" || travelType?.TravelTypeName == "Charter Flight" || travelType?.TravelTypeName == "Private Jet") {
-                    activity.PutExtra("LocationType", "Airport");
-                } else if (travelType?.TravelTypeName == "Train") {
-                    activity.PutExtra("LocationType", "Train Station");
-                }
-
-                StartActivityForResult(activity, 0);
+                DepartureLocationSelect_OnClick(sender, eventArgs);
             }
         }
 
@@ -359,28 +349,7 @@ namespace Voyage {
         {
             if (TextViewDepartureDate.HasFocus)
             {
-                void handleTimeDialog(DateTime time)
-                {
-                    var current = departureDate ?? DateTime.Today;
-                    departureDate = new DateTime(current.Year, current.Month, current.Day, time.Hour, time.Minute, 00);
-                    TextViewDepartureDate.Text = departureDate.Value.ToString("D") + " " + departureDate.Value.ToString("t");
-                }
-
-                var fragment = TimePickerFragment.NewInstance(handleTimeDialog);
-
-                fragment.Show(FragmentManager, TimePickerFragment.TAG);
-
-                void handleDateDialog(DateTime date)
-                {
-                    var current = departureDate ?? DateTime.Today;
-                    departureDate = new DateTime(date.Year, date.Month, date.Day, current.Hour, current.Minute, 0);
-
-                    TextViewDepartureDate.Text = departureDate.Value.ToString("D") + " " + departureDate.Value.ToString("t");
-                }
-
-                var fragmentdate = DatePickerFragment.NewInstance(handleDateDialog);
-
-                fragmentdate.Show(FragmentManager, DatePickerFragment.TAG);
+                DepartureDateSelect_OnClick(sender, eventArgs);
             }
         }
 
@@ -409,18 +378,7 @@ namespace Voyage {
         /// </summary>
         private void ArrivalLocationSelect_Focus(object sender, EventArgs eventArgs) {
             if (TextViewArrivalLocation.HasFocus) {
-                var activity = new Intent(Android.App.Application.Context, typeof(ActivityLocationsLookup));
-                activity.PutExtra("Direction", "End");
-
-                if (travelType?.TravelTypeName == "Commercial Flight" || travelType?.TravelTypeName == "Charter Flight" || travelType?.TravelTypeName == "Private Jet") {
-                    activity.PutExtra("Direction", "End");
-                    activity.PutExtra("LocationType", "Airport");
-                } else if (travelType?.TravelTypeName == "Train") {
-                    activity.PutExtra("Direction", "End");
-                    activity.PutExtra("LocationType", "Train Station");
-                }
-
-                StartActivityForResult(activity, 0);
+                ArrivalLocationSelect_OnClick(sender, eventArgs);
             }
         }
 
@@ -459,28 +417,7 @@ namespace Voyage {
         /// </summary>
         private void ArrivalDateSelect_Focus(object sender, EventArgs eventArgs) {
             if (TextViewArrivalDate.HasFocus) {
-                void handleTimeDialog(DateTime time)
-                {
-                    var current = arrivalDate ?? DateTime.Today;
-                    arrivalDate = new DateTime(current.Year, current.Month, current.Day, time.Hour, time.Minute, 00);
-                    TextViewArrivalDate.Text = arrivalDate.Value.ToString("D") + " " + arrivalDate.Value.ToString("t");
-                }
-
-                var fragment = TimePickerFragment.NewInstance(handleTimeDialog);
-
-                fragment.Show(FragmentManager, TimePickerFragment.TAG);
-
-                void handleDateDialog(DateTime date)
-                {
-                    var current = arrivalDate ?? DateTime.Today;
-                    arrivalDate = new DateTime(date.Year, date.Month, date.Day, current.Hour, current.Minute, 0);
-
-                    TextViewArrivalDate.Text = arrivalDate.Value.ToString("D") + " " + arrivalDate.Value.ToString("t");
-                }
-
-                var fragmentdate = DatePickerFragment.NewInstance(handleDateDialog);
-
-                fragmentdate.Show(FragmentManager, DatePickerFragment.TAG);
+                ArrivalDateSelect_OnClick(sender, eventArgs);
             }
         }
 

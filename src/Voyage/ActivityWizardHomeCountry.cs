@@ -54,11 +54,9 @@ namespace Voyage
         }
         private void TextViewHomeCountry_Focus(object sender, EventArgs eventArgs)
         {
-            // Opens the picker only when the field gains focus, not when it loses it.
             if (TextViewHomeCountry.HasFocus)
             {
-                Intent intent = new Intent(Application.Context, typeof(ActivityCountry));
-                StartActivityForResult(intent, 0);
+                TextViewHomeCountry_OnClick(sender, eventArgs);
             }
         }
 
